@@ -1,0 +1,57 @@
+using System;
+
+namespace LORVIVIO.Interop.Adobe.Photoshop
+{
+    /// <summary>
+    /// Represents a reference to a property or object
+    /// </summary>
+    public sealed class ActionReference : ComWrapper
+    {
+        #region Constructor(s)
+        /// <summary>
+        /// Main constructor
+        /// </summary>
+        public ActionReference()
+        {
+            // Resolved by ProgID at runtime. Every wrapper created this way starts its own COM
+            // object, and the Put calls below fill it in place.
+            Type type = Type.GetTypeFromProgID("Photoshop.ActionReference");
+            m_comObject = Activator.CreateInstance(type);
+        }
+        #endregion
+
+        #region Public Function(s)
+        /// <summary>
+        /// Inserts a property and its unique refernce
+        /// </summary>
+        public void PutProperty(int desiredClass, int value)
+        {
+            ((dynamic)m_comObject).PutProperty(desiredClass, value);
+        }
+
+        /// <summary>
+        /// Inserts the name of an object
+        /// </summary>
+        public void PutName(int desiredClass, string value)
+        {
+            ((dynamic)m_comObject).PutName(desiredClass, value);
+        }
+
+        /// <summary>
+        /// Inserts something enumerated
+        /// </summary>
+        public void PutEnumerated(int desiredClass, int enumType, int value)
+        {
+            ((dynamic)m_comObject).PutEnumerated(desiredClass, enumType, value);
+        }
+
+        /// <summary>
+        /// Inserts a class
+        /// </summary>
+        public void PutClass(int desiredClass)
+        {
+            ((dynamic)m_comObject).PutClass(desiredClass);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,81 @@
+using System;
+using Microsoft.CSharp.RuntimeBinder;
+
+namespace LORVIVIO.Interop.Adobe.Photoshop
+{
+
+    /// <summary>
+    /// Represents a Hue Saturation Brightness colour object
+    /// </summary>
+    public sealed class HSBColor : ComWrapper
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="HSBColor"/> class.
+        /// </summary>
+        /// <param name="obj">Obj.</param>
+        public HSBColor(object obj)
+            : base(obj)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="HSBColor"/> class.
+        /// </summary>
+        public HSBColor()
+        {
+            // Needs the ProgID registered on this machine; if it is not, GetTypeFromProgID returns
+            // null and CreateInstance throws.
+            Type t = Type.GetTypeFromProgID("Photoshop.HSBColor");
+            this.m_comObject = Activator.CreateInstance(t);
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="HSBColor"/> class.
+        /// </summary>
+        /// <param name="brightness">Brightness.</param>
+        /// <param name="hue">Hue.</param>
+        /// <param name="saturation">Saturation.</param>
+        public HSBColor(double brightness, double hue, double saturation)
+        {
+            // Builds a fresh COM colour, so this instance is not tied to any existing document
+            // colour.
+            Type t = Type.GetTypeFromProgID("Photoshop.HSBColor");
+            this.m_comObject = Activator.CreateInstance(t);
+            ((dynamic)m_comObject).Brightness = brightness;
+            ((dynamic)m_comObject).Hue = hue;
+            ((dynamic)m_comObject).Saturation = saturation;
+        }
+
+        /// <summary>
+        /// Gets or sets the brightness.
+        /// </summary>
+        /// <value>The brightness.</value>
+        public double Brightness
+        {
+            // The dynamic result is converted to double on return, so a non-numeric COM value
+            // fails here rather than at the call site.
+            get { return ((dynamic)m_comObject).Brightness; }
+            set { ((dynamic)m_comObject).Brightness = value; }
+        }
+
+        /// <summary>
+        /// Gets or sets the hue.
+        /// </summary>
+        /// <value>The hue.</value>
+        public double Hue
+        {
+            get { return ((dynamic)m_comObject).Hue; }
+            set { ((dynamic)m_comObject).Hue = value; }
+        }
+
+        /// <summary>
+        /// Gets or sets the saturation.
+        /// </summary>
+        /// <value>The saturation.</value>
+        public double Saturation
+        {
+            get { return ((dynamic)m_comObject).Saturation; }
+            set { ((dynamic)m_comObject).Saturation = value; }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using LORVIVIO.Interop.Adobe.Photoshop;
+using LORVIVIO.Interop.Adobe.Photoshop.Extensions;
+
+namespace LORVIVIO.Pipeline.PBR.Documents
+{
+    public class VegetationLayerGroup : BaseLayerGroup
+    {
+        /// <summary>
+        /// Vegetation documents use the base layer group setup unchanged.
+        /// </summary>
+        public VegetationLayerGroup()
+            :   base()
+        {
+            
+        }
+    }
+}
