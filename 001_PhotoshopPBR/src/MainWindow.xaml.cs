@@ -659,6 +659,7 @@ namespace PhotoshopPBR
                             surfaceButton.Tag = surface;
 
                             surfaceButton.Click += OnSurfacePickedFromGallery;
+                            surfaceButton.MouseDoubleClick += OnSurfaceDoubleClickedFromGallery;
                             surfaceButton.MouseRightButtonDown += OnSurfaceGalleryButtonRightClick;
                             surfaceButton.ToolTip = CreateSurfaceTooltip(surface);
 
@@ -1498,8 +1499,8 @@ namespace PhotoshopPBR
                         if (numOpenDocs > 1)
                         {
                             // Confirm that they really want to do this since it will resize all the open images to the passed in resolution...
-                            int resizeWidth = Convert.ToInt32(((ComboBoxItem)resizeWidthCtrl.SelectedValue).Content);
-                            int resizeHeight = Convert.ToInt32(((ComboBoxItem)resizeHeightCtrl.SelectedValue).Content);
+                            int resizeWidth = Convert.ToInt32(resizeWidthCtrl.SelectedValue);
+                            int resizeHeight = Convert.ToInt32(resizeHeightCtrl.SelectedValue);
                             String message = String.Format("WARNING! All open documents will be resized to {0}x{1}!  If you do not want this, then either disable the \"All Open Documents\" or \"Resize\" export options.\n\nWould you like to proceed with exporting?", resizeWidth, resizeHeight);
                             if (MessageBox.Show(
                                 message,

@@ -15,9 +15,8 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         public ActionList()
         {
             // Looks up the editor's registered ProgID at runtime, so no interop assembly is
-            // needed. If the editor is not registered, this returns null and the next line throws.
-            Type type = Type.GetTypeFromProgID("Photoshop.ActionList");
-            m_comObject = Activator.CreateInstance(type);
+            // needed. If the editor is not registered, CreateObject throws.
+            m_comObject = Microsoft.VisualBasic.Interaction.CreateObject("Photoshop.ActionList");
         }
 
         /// <summary>

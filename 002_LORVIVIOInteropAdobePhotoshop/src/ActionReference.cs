@@ -15,8 +15,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         {
             // Resolved by ProgID at runtime. Every wrapper created this way starts its own COM
             // object, and the Put calls below fill it in place.
-            Type type = Type.GetTypeFromProgID("Photoshop.ActionReference");
-            m_comObject = Activator.CreateInstance(type);
+            m_comObject = Microsoft.VisualBasic.Interaction.CreateObject("Photoshop.ActionReference");
         }
         #endregion
 

@@ -16,7 +16,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         /// </summary>
         /// <param name="doc"></param>
         public Document(dynamic doc)
-            : base(doc)
+            : base((object)doc)
         {
         }
 
@@ -151,7 +151,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         {
             // The value goes through the dynamic binder, so the COM result must convert to
             // BitsPerChannelType, and a set sends the enum value straight to COM.
-            get { return (m_comObject.BitsPerChannel); }
+            get { return ((BitsPerChannelType)m_comObject.BitsPerChannel); }
             set { m_comObject.BitsPerChannel = value; }
         }
 

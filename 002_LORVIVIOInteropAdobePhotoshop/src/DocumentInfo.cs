@@ -13,7 +13,7 @@ public sealed class DocumentInfo : ComWrapper
     /// <summary>
     /// Constructor; from a COM instance.
     /// </summary>
-    public DocumentInfo(dynamic docInfoComObject) : base(docInfoComObject)
+    public DocumentInfo(dynamic docInfoComObject) : base((object)docInfoComObject)
     {
     }
     #endregion // Constructor(s)

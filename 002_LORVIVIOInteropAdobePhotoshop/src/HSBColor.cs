@@ -23,10 +23,8 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         /// </summary>
         public HSBColor()
         {
-            // Needs the ProgID registered on this machine; if it is not, GetTypeFromProgID returns
-            // null and CreateInstance throws.
-            Type t = Type.GetTypeFromProgID("Photoshop.HSBColor");
-            this.m_comObject = Activator.CreateInstance(t);
+            // Needs the ProgID registered on this machine; if it is not, CreateObject throws.
+            this.m_comObject = Microsoft.VisualBasic.Interaction.CreateObject("Photoshop.HSBColor");
         }
 
         /// <summary>
@@ -39,8 +37,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         {
             // Builds a fresh COM colour, so this instance is not tied to any existing document
             // colour.
-            Type t = Type.GetTypeFromProgID("Photoshop.HSBColor");
-            this.m_comObject = Activator.CreateInstance(t);
+            this.m_comObject = Microsoft.VisualBasic.Interaction.CreateObject("Photoshop.HSBColor");
             ((dynamic)m_comObject).Brightness = brightness;
             ((dynamic)m_comObject).Hue = hue;
             ((dynamic)m_comObject).Saturation = saturation;

@@ -407,7 +407,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                 // hide-all mask.
                 string enumStr = "HdAl";
 
-                if (maskType == LayerMaskType.AllSelection)
+                if (maskType == LayerMaskType.RevealAll)
                 {
                     enumStr = "RvlA";
                 }

@@ -8,7 +8,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
     {
         #region Constructor(s)
         public PathItem(dynamic pathItemComObject)
-            : base(pathItemComObject)
+            : base((object)pathItemComObject)
         {
         }
         #endregion // Constructor(s)

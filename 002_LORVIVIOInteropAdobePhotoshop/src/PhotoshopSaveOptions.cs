@@ -1,5 +1,4 @@
 using System;
-using LORVIVIO.Base.Command;
 
 namespace LORVIVIO.Interop.Adobe.Photoshop
 {
@@ -11,10 +10,9 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
     {
         public PhotoshopSaveOptions()
         {
-            // GetTypeFromProgID returns null when the ProgID is not registered, and CreateInstance
-            // then throws, so construction fails if the editor is not installed.
-            Type type = Type.GetTypeFromProgID("Photoshop.PhotoshopSaveOptions");
-            this.m_comObject = Activator.CreateInstance(type);
+            // CreateObject throws when the ProgID is not registered, so construction fails if the
+            // editor is not installed.
+            this.m_comObject = Microsoft.VisualBasic.Interaction.CreateObject("Photoshop.PhotoshopSaveOptions");
         }
 
         public bool AlphaChannels

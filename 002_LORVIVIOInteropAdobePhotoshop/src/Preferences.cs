@@ -8,7 +8,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
     {
         #region Constructor(s)
         public Preferences(dynamic preferencesComObject)
-            : base(preferencesComObject)
+            : base((object)preferencesComObject)
         {
         }
         #endregion // Constructor(s)

@@ -1,5 +1,4 @@
 using System;
-using LORVIVIO.Base.Command;
 
 namespace LORVIVIO.Interop.Adobe.Photoshop
 {
@@ -7,8 +6,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
     {
         public TargaSaveOptions()
         {
-            Type type = Type.GetTypeFromProgID("Photoshop.TargaSaveOptions");
-            this.m_comObject = Activator.CreateInstance(type);
+            this.m_comObject = Microsoft.VisualBasic.Interaction.CreateObject("Photoshop.TargaSaveOptions");
         }
 
         public bool AlphaChannels

@@ -62,7 +62,7 @@ namespace LORVIVIO.Pipeline.PBR
             // compression.
             Directory.CreateDirectory(LORVIVIO.Pipeline.PBR.Export.TempExportDirectory);
             TargaSaveOptions tgaSaveOptions = new TargaSaveOptions();
-            tgaSaveOptions.Resolution = TargaBitsPerPixel.TargaBPP32; // all the textures are 32 bits to be safe (and colour doesn't matter this time as we're only viewing black/white textures)
+            tgaSaveOptions.Resolution = TargaBitsPerPixel.Targa32Bits; // all the textures are 32 bits to be safe (and colour doesn't matter this time as we're only viewing black/white textures)
             tgaSaveOptions.AlphaChannels = true; // all textures have an alpha channel
 
             string intermediateTga = String.Format(@"{0}\{1}.tga",

@@ -43,7 +43,7 @@ namespace LORVIVIO.Pipeline.PBR
             LayerUIColor.Orange,
             LayerUIColor.Blue,
             LayerUIColor.Violet,
-            LayerUIColor.Gold,
+            LayerUIColor.Yellow,
             LayerUIColor.Gray
         };
         private int _currentLayerUIColor = 0;
@@ -64,7 +64,7 @@ namespace LORVIVIO.Pipeline.PBR
         /// Creates a new Photoshop document and writes its metadata. When Photoshop is not
         /// connected, nothing is set: _doc and _outputs stay null, and so do the type and name.
         /// </summary>
-        public BaseMasterMaterialDocument(MasterMaterialDocumentType type, double width, double height, double resolution = 72.0, NewDocumentMode mode = NewDocumentMode.NewDocumentModeRGB, bool createLayerGroups = false)
+        public BaseMasterMaterialDocument(MasterMaterialDocumentType type, double width, double height, double resolution = 72.0, NewDocumentMode mode = NewDocumentMode.NewRGB, bool createLayerGroups = false)
         {
             if (Photoshop.Application.IsConnected())
             {
@@ -73,7 +73,7 @@ namespace LORVIVIO.Pipeline.PBR
                 // count as pixels. The user's units are put back right after.
                 Photoshop.Application.Preferences.RulerUnits = Units.Pixels;
                 string fileName = string.Format("Untitled {0} Material", type.ToString());
-                _doc = Photoshop.Application.Documents.Add(width, height, resolution, fileName, mode, DocumentFill.Transparent, 1.0, BitsPerChannelType.Bits16, "sRGB IEC61966-2.1");
+                _doc = Photoshop.Application.Documents.Add(width, height, resolution, fileName, mode, DocumentFill.Transparent, 1.0, BitsPerChannelType.Document16Bits, "sRGB IEC61966-2.1");
                 Photoshop.Application.Preferences.RulerUnits = oldUnit;
 
                 _outputs = new Dictionary<string, IMapOutput>();
@@ -349,11 +349,11 @@ namespace LORVIVIO.Pipeline.PBR
                                 Photoshop.Helpers.CreateSelectionFromLayerMask();
 
                                 Document.ActiveLayer = ls;
-                                Photoshop.Helpers.CreateLayerMask(LayerMaskType.Selection);
+                                Photoshop.Helpers.CreateLayerMask(LayerMaskType.RevealSelection);
 
                                 Document.ActiveLayer = ls;
                                 LayerSet roughnessModifierLayerSet = ls.LayerSets.Add();
-                                roughnessModifierLayerSet.BlendMode = BlendMode.BlendModeNormal;
+                                roughnessModifierLayerSet.BlendMode = BlendMode.NormalBlend;
                                 roughnessModifierLayerSet.Name = "Modifier";
 
                                 layerSetMarkedForDelete = true;
@@ -534,7 +534,7 @@ namespace LORVIVIO.Pipeline.PBR
 
                             if (resized)
                             {
-                                document.ResizeImage(ExportWidth, ExportHeight, 72.0, ResampleMethod.ResampleMethodBicubic, 1.0);
+                                document.ResizeImage(ExportWidth, ExportHeight, 72.0, ResampleMethod.Bicubic, 1.0);
                                 document.Save();
                             }
 
@@ -548,7 +548,7 @@ namespace LORVIVIO.Pipeline.PBR
                                 x.ExportLiveUpdateMap(document, options);
                             }
 
-                            document.Close(SaveOptions.DoNotSaveChanges);
+                            document.Close(LORVIVIO.Interop.Adobe.Photoshop.SaveOptions.DoNotSaveChanges);
                             Photoshop.Application.ActiveDocument = _doc;
                         }
                     }
@@ -642,7 +642,7 @@ namespace LORVIVIO.Pipeline.PBR
 
                 if (path != null)
                 {
-                    path.MakeSelection(0.0, true, SelectionType.SelectionReplace);
+                    path.MakeSelection(0.0, true, SelectionType.ReplaceSelection);
                 }
 
                 LayerMaskType maskType = LayerMaskType.RevealAll;
@@ -651,7 +651,7 @@ namespace LORVIVIO.Pipeline.PBR
                 try
                 {
                     var bounds = Document.Selection.Bounds;
-                    maskType = LayerMaskType.Selection;
+                    maskType = LayerMaskType.RevealSelection;
                 }
                 catch { }
 
@@ -871,8 +871,8 @@ namespace LORVIVIO.Pipeline.PBR
         /// </summary>
         public void ConvertTo16bpp()
         {
-            if( _doc.BitsPerChannel != BitsPerChannelType.Bits16 )
-                _doc.BitsPerChannel = BitsPerChannelType.Bits16;
+            if( _doc.BitsPerChannel != BitsPerChannelType.Document16Bits )
+                _doc.BitsPerChannel = BitsPerChannelType.Document16Bits;
         }
 
         #endregion
@@ -1048,7 +1048,7 @@ namespace LORVIVIO.Pipeline.PBR
                         surface.Layer.Visible = true;
                         surface.RoughnessModifierLayer.Visible = true;
                         surface.RoughnessModifierLayer.Opacity = 100;
-                        surface.RoughnessModifierLayer.BlendMode = BlendMode.BlendModeNormal;
+                        surface.RoughnessModifierLayer.BlendMode = BlendMode.NormalBlend;
                     }
                     catch { }
                 }

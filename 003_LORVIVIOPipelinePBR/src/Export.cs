@@ -379,7 +379,7 @@ namespace LORVIVIO.Pipeline.PBR
                         // An empty modifier group gets mid-grey (128), which adds nothing under
                         // the lighter color blend below.
                         ArtLayer solidColorLayer = Photoshop.Helpers.CreateFillLayer(doc.Document, 128, 128, 128);
-                        solidColorLayer.Move(surface.RoughnessModifierLayer, ElementPlacement.placeInside);
+                        solidColorLayer.Move(surface.RoughnessModifierLayer, ElementPlacement.PlaceInside);
                     }
                     ArtLayer mergedLayer = surface.RoughnessModifierLayer.Merge();
                     mergedLayer.Visible = true;
@@ -387,7 +387,7 @@ namespace LORVIVIO.Pipeline.PBR
                     // RoughnessModifierLimit is a fraction. For example, 0.25 gives 25% fill
                     // opacity, which caps how much the modifier can brighten.
                     mergedLayer.FillOpacity = (surface.RoughnessModifierLimit * 100.0);
-                    mergedLayer.BlendMode = BlendMode.lighterColorBlendMode;
+                    mergedLayer.BlendMode = BlendMode.LighterColor;
                     surface.Layer.Visible = true;
                 }
 
@@ -411,7 +411,7 @@ namespace LORVIVIO.Pipeline.PBR
                 // A black fill is placed above the material group, so areas without sheen export
                 // as 0.
                 ArtLayer solidColorLayer = Photoshop.Helpers.CreateFillLayer(doc.Document, 0, 0, 0);
-                solidColorLayer.Move(materialLayerSet, ElementPlacement.placeBefore);
+                solidColorLayer.Move(materialLayerSet, ElementPlacement.PlaceBefore);
                 TiffSaveOptions saveOptions = new TiffSaveOptions();
                 saveOptions.AlphaChannels = true;
                 saveOptions.Layers = false;
@@ -603,7 +603,7 @@ namespace LORVIVIO.Pipeline.PBR
                     metalnessExportBGLayer.AllLocked = true;
                     // The layer is moved above the material group, in the same way as the sheen
                     // black fill.
-                    metalnessExportBGLayer.Move(materialLayerSet, ElementPlacement.placeBefore);
+                    metalnessExportBGLayer.Move(materialLayerSet, ElementPlacement.PlaceBefore);
                 }
                 
                 doc.SetLayerFillColorsToMetalness();

@@ -19,7 +19,12 @@ namespace LORVIVIO.Pipeline.PBR
         [System.ComponentModel.Description("Character Skin")]
         CharacterSkin,
         [System.ComponentModel.Description("GTA V Liberty City")]
-        GTAVLibertyCity
+        GTAVLibertyCity,
+        /// <summary>
+        /// Has no emissive or material map B output (the window disables both). Like None it
+        /// carries no Description, so it is not offered for new documents.
+        /// </summary>
+        Simplified
     }
 
     /// <summary>

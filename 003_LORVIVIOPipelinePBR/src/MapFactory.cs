@@ -13,7 +13,7 @@ namespace LORVIVIO.Pipeline.PBR
         /// </summary>
         public static float GetAverageBrightness(string imageFilename)
         {
-            Bitmap bmp = new Bitmap(imageFilename);
+            Bitmap bmp = new Bitmap(imageFilename.Replace('\\', '/'));
             long average_r = 0, average_g = 0, average_b = 0, count = 0;
             // The loop names are swapped: y runs across the width, and GetPixel(y, x) is still
             // given (x, y) in that order.

@@ -156,7 +156,7 @@ namespace LORVIVIO.Pipeline.PBR
         static public string PackMap(Document doc, ExportOptions options, string outputFilename, string redChannelFilename, string greenChannelFilename, string blueChannelFilename, string alphaChannelFilename)
         {
             // Create a new document (treat it as 16-bit)
-            Document packDoc = _app.Documents.Add(doc.Width, doc.Height, 72, "__PACKING_MAP__", NewDocumentMode.RGB, DocumentFill.White, 1.0, BitsPerChannelType.Sixteen, @"sRGB IEC61966-2.1");
+            Document packDoc = _app.Documents.Add(doc.Width, doc.Height, 72, "__PACKING_MAP__", NewDocumentMode.NewRGB, DocumentFill.White, 1.0, BitsPerChannelType.Document16Bits, @"sRGB IEC61966-2.1");
             
             //make sure we only paste the red 
             Document redDoc;
@@ -247,7 +247,7 @@ namespace LORVIVIO.Pipeline.PBR
             // path is still returned.
             if (CheckoutFile(outputFile, false))
             {
-                packDoc.SaveAs(outputFile, tiffSaveOptions, false, ExtensionType.psLowerCase);
+                packDoc.SaveAs(outputFile, tiffSaveOptions, false, ExtensionType.LowerCase);
             }
             else
             {
@@ -348,7 +348,7 @@ namespace LORVIVIO.Pipeline.PBR
                 string originalFilenameWithoutExtension = Path.GetFileNameWithoutExtension(originalFilename);
                 string newFilename = string.Format(@"{0}\{1}.psd", originalPath, originalFilenameWithoutExtension);
                 // The PSD is saved beside the TIF with the same base name.
-                doc.SaveAs(newFilename, saveOptions, false, ExtensionType.psLowerCase);
+                doc.SaveAs(newFilename, saveOptions, false, ExtensionType.LowerCase);
 
                 // Handle the source control
                 if (UseSourceControl)

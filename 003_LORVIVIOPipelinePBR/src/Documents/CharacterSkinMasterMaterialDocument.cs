@@ -44,7 +44,7 @@ namespace LORVIVIO.Pipeline.PBR.Documents
         /// <param name="mode"></param>
         /// <param name="createLayerGroups"></param>
         public CharacterSkinMasterMaterialDocument(int width, int height, int resolution = 72,
-            PT.NewDocumentMode mode = PT.NewDocumentMode.NDM_RGBColor, bool createLayerGroups = false)
+            PT.NewDocumentMode mode = PT.NewDocumentMode.NewRGB, bool createLayerGroups = false)
             : base(MasterMaterialDocumentType.CharacterSkin, width, height, resolution, mode, createLayerGroups)
         {
         }

@@ -1,5 +1,4 @@
 using LORVIVIO.Interop.Adobe.Photoshop;
-using LORVIVIO.Interop.Adobe.Photoshop.Extensions;
 using LORVIVIO.Pipeline.PBR.Documents;
 
 namespace LORVIVIO.Pipeline.PBR.Documents

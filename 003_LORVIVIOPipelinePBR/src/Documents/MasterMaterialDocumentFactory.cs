@@ -1,6 +1,5 @@
 using System;
 using LORVIVIO.Interop.Adobe.Photoshop;
-using LORVIVIO.Interop.Adobe.Photoshop.Extensions;
 using System.Xml.Linq;
 
 namespace LORVIVIO.Pipeline.PBR.Documents
@@ -87,17 +86,17 @@ namespace LORVIVIO.Pipeline.PBR.Documents
             switch (type)
             {
                 case MasterMaterialDocumentType.None:
-                    return new StandardMasterMaterialDocument(width, height, 72, NewDocumentMode.RGB, true);
+                    return new StandardMasterMaterialDocument(width, height, 72, NewDocumentMode.NewRGB, true);
                 case MasterMaterialDocumentType.Standard:
-                    return new StandardMasterMaterialDocument(width, height, 72, NewDocumentMode.RGB, true);
+                    return new StandardMasterMaterialDocument(width, height, 72, NewDocumentMode.NewRGB, true);
                 case MasterMaterialDocumentType.Vegetation:
-                    return new VegetationMasterMaterialDocument(width, height, 72, NewDocumentMode.RGB, true);
+                    return new VegetationMasterMaterialDocument(width, height, 72, NewDocumentMode.NewRGB, true);
                 case MasterMaterialDocumentType.CharacterCloth:
-                    return new CharacterClothMasterMaterialDocument(width, height, 72, NewDocumentMode.RGB, true);
+                    return new CharacterClothMasterMaterialDocument(width, height, 72, NewDocumentMode.NewRGB, true);
                 case MasterMaterialDocumentType.CharacterSkin:
-                    return new CharacterSkinMasterMaterialDocument(width, height, 72, NewDocumentMode.RGB, true);
+                    return new CharacterSkinMasterMaterialDocument(width, height, 72, NewDocumentMode.NewRGB, true);
                 case MasterMaterialDocumentType.GTAVLibertyCity:
-                    return new GTAVLibertyCityMasterMaterialDocument(width, height, 72, NewDocumentMode.RGB, true);
+                    return new GTAVLibertyCityMasterMaterialDocument(width, height, 72, NewDocumentMode.NewRGB, true);
                 default:
                     return null;
             }

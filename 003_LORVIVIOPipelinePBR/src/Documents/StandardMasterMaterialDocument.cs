@@ -43,7 +43,7 @@ namespace LORVIVIO.Pipeline.PBR.Documents
         /// <param name="resolution"></param>
         /// <param name="mode"></param>
         public StandardMasterMaterialDocument(int width, int height, int resolution = 72,
-            PT.NewDocumentMode mode = PT.NewDocumentMode.NDM_RGBColor, bool createLayerGroups = false)
+            PT.NewDocumentMode mode = PT.NewDocumentMode.NewRGB, bool createLayerGroups = false)
             : base(MasterMaterialDocumentType.Standard, width, height, resolution, mode, createLayerGroups)
         {
         }

@@ -113,7 +113,7 @@ namespace LORVIVIO.Pipeline.PBR.Outputs
         {           
             Directory.CreateDirectory(PBR.Export.TempExportDirectory);
             TargaSaveOptions targaSaveOptions = new TargaSaveOptions();
-            targaSaveOptions.Resolution = TargaBitsPerPixel.Targa32;
+            targaSaveOptions.Resolution = TargaBitsPerPixel.Targa32Bits;
             targaSaveOptions.AlphaChannels = true;
 
             // The temp file name comes from the map Name, so each live export overwrites the
@@ -121,7 +121,7 @@ namespace LORVIVIO.Pipeline.PBR.Outputs
             string outputFilename = string.Format(@"{0}\{1}.tga", PBR.Export.TempExportDirectory, this.Name);
 
             // Set the bits to 8, because we need to compress as DXT5
-            doc.BitsPerChannel = BitsPerChannelType.Eight;
+            doc.BitsPerChannel = BitsPerChannelType.Document8Bits;
 
             List<DDSInputOption> compressInput = new List<DDSInputOption>();
             List<DDSCompression> compressFormat = new List<DDSCompression>();
@@ -172,7 +172,7 @@ namespace LORVIVIO.Pipeline.PBR.Outputs
 
             // Save this as a tga and then back as a DDS with the necessary options
 
-            doc.SaveAs(outputFilename, targaSaveOptions, false, ExtensionType.psLowerCase);
+            doc.SaveAs(outputFilename, targaSaveOptions, false, ExtensionType.LowerCase);
             
             // One input option and one format are added, so the two lists line up one to one.
             compressInput.Add(DDSInputOption.Color);

@@ -51,16 +51,16 @@ namespace LORVIVIO.Pipeline.PBR.Outputs
             // nothing.
             Directory.CreateDirectory(PBR.Export.TempExportDirectory);
             TargaSaveOptions targaSaveOptions = new TargaSaveOptions();
-            targaSaveOptions.Resolution = TargaBitsPerPixel.Targa32;
+            targaSaveOptions.Resolution = TargaBitsPerPixel.Targa32Bits;
             targaSaveOptions.AlphaChannels = true;
 
             string outputFilename = string.Format(@"{0}\{1}.tga", PBR.Export.TempExportDirectory, this.Name);
 
             // Set the bits to 8, because we need to compress as DXT5
-            doc.BitsPerChannel = BitsPerChannelType.Eight;            
+            doc.BitsPerChannel = BitsPerChannelType.Document8Bits;            
             // The TGA is saved after the 8-bit change, so the compressor always reads 8 bits per
             // channel.
-            doc.SaveAs(outputFilename, targaSaveOptions, false, ExtensionType.psLowerCase);
+            doc.SaveAs(outputFilename, targaSaveOptions, false, ExtensionType.LowerCase);
 
             List<DDSInputOption> compressInput = new List<DDSInputOption>();
             List<DDSCompression> compressFormat = new List<DDSCompression>();
