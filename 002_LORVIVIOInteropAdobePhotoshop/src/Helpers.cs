@@ -166,6 +166,19 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                 }
             }
 
+            if (foundLayerSet == null)
+            {
+                if (create == true)
+                {
+                    // When create is set, only the current segment is added here. Deeper segments
+                    // are then resolved by the recursive call, so each missing group on the path
+                    // gets created.
+                    foundLayerSet = layerSets.Add();
+                    foundLayerSet.Name = layerGroupName;
+
+                }
+            }
+
             if (foundLayerSet != null)
             {
                 if (items.Length > 1)
@@ -180,18 +193,6 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                     // The remaining segments are joined back together and resolved inside the
                     // found group, which carries the create flag down to every level.
                     return FindLayerGroupByPath(doc, parentLayerGroupName, create, foundLayerSet);
-                }
-            }
-            else
-            {
-                if (create == true)
-                {
-                    // When create is set, only the current segment is added here. Deeper segments
-                    // are then resolved by the recursive call, so each missing group on the path
-                    // gets created.
-                    foundLayerSet = layerSets.Add();
-                    foundLayerSet.Name = layerGroupName;
-
                 }
             }
 
