@@ -1,6 +1,9 @@
+using System.Drawing;
 using System.IO;
 using LORVIVIO.Base.Configuration;
+using LORVIVIO.Interop.Adobe.Photoshop;
 using LORVIVIO.Pipeline.PBR;
+using LORVIVIO.Pipeline.PBR.Documents;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -34,6 +37,32 @@ namespace PhotoshopPBR.Tests
             string folder = Path.Combine(Config.Project.Cache, Path.GetRandomFileName());
             Directory.CreateDirectory(folder);
             return folder;
+        }
+
+        /// <summary>
+        /// A new Standard master material document of 64x64, saved as FOLDER\rock_MM.psd.
+        /// </summary>
+        public static IMasterMaterialDocument SavedDocument()
+        {
+            IMasterMaterialDocument doc = MasterMaterialDocumentFactory.Create(MasterMaterialDocumentType.Standard, 64, 64);
+            doc.Document.SaveAs(NewFolder() + @"\rock_MM.psd", new PhotoshopSaveOptions());
+            return doc;
+        }
+
+        public static LayerSet Group(IMasterMaterialDocument doc, string path)
+        {
+            return Photoshop.Helpers.FindLayerGroupByPath(doc.Document, path, false);
+        }
+
+        /// <summary>
+        /// The colour of an image file's first pixel.
+        /// </summary>
+        public static Color Pixel(string filename)
+        {
+            using (Bitmap bitmap = new Bitmap(filename.Replace('\\', '/')))
+            {
+                return bitmap.GetPixel(0, 0);
+            }
         }
     }
 }

@@ -44,6 +44,7 @@ namespace LORVIVIO.Pipeline.PBR
 
             ExportOptions options = new ExportOptions();
             options.Path = tempFolder;
+            options.Name = doc.Document.Name;
             // An empty filename means the export produced nothing, and the whole render step is
             // then skipped.
             string albedoFilename = Export.ExportAlbedo(doc, options);
@@ -231,6 +232,7 @@ namespace LORVIVIO.Pipeline.PBR
 
             ExportOptions options = new ExportOptions();
             options.Path = tempFolder;
+            options.Name = doc.Document.Name;
             string normalFilename = Export.ExportNormal(doc, options);
 
             if (normalFilename != "")

@@ -83,7 +83,9 @@ namespace PhotoshopStandIn
                     {
                         width = bitmap.Width;
                         height = bitmap.Height;
-                        resolution = bitmap.HorizontalResolution;
+                        // A file that records no resolution opens at 72, as in Photoshop.
+                        if (bitmap.HorizontalResolution > 0)
+                            resolution = bitmap.HorizontalResolution;
                         hasAlpha = Image.IsAlphaPixelFormat(bitmap.PixelFormat);
                         centre = bitmap.GetPixel(width / 2, height / 2);
                     }

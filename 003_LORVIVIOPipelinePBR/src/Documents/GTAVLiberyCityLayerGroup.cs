@@ -12,15 +12,15 @@ namespace LORVIVIO.Pipeline.PBR.Documents
         }
 
         /// <summary>
-        /// Calls the lookup with false for each of the five channel groups, in this order.
+        /// Creates each of the five channel groups that is not present, in this order.
         /// </summary>
         public override void Create(IMasterMaterialDocument doc)
         {
-            Photoshop.Helpers.FindLayerGroupByPath(doc.Document, Diffuse, false);
-            Photoshop.Helpers.FindLayerGroupByPath(doc.Document, Miscellaneous, false);
-            Photoshop.Helpers.FindLayerGroupByPath(doc.Document, Normal, false);
-            Photoshop.Helpers.FindLayerGroupByPath(doc.Document, Specular, false);
-            Photoshop.Helpers.FindLayerGroupByPath(doc.Document, Alpha, false);
+            Photoshop.Helpers.FindLayerGroupByPath(doc.Document, Diffuse, true);
+            Photoshop.Helpers.FindLayerGroupByPath(doc.Document, Miscellaneous, true);
+            Photoshop.Helpers.FindLayerGroupByPath(doc.Document, Normal, true);
+            Photoshop.Helpers.FindLayerGroupByPath(doc.Document, Specular, true);
+            Photoshop.Helpers.FindLayerGroupByPath(doc.Document, Alpha, true);
         }
     }
 }
