@@ -78,7 +78,8 @@ namespace PhotoshopPBR.Tests
                 }
                 finally
                 {
-                    root.DeleteSubKeyTree(@"Software\Adobe\Photoshop", false);
+                    root.DeleteSubKeyTree(PhotoshopVersion.CS5.RegistryKey(), false);
+                    root.DeleteSubKeyTree(PhotoshopVersion.CreativeCloud.RegistryKey(), false);
                 }
             }
         }
