@@ -43,6 +43,10 @@ namespace PhotoshopPBR.Example
             {
                 Console.WriteLine("Exported {0}", exported);
             }
+            foreach (string liveUpdate in Directory.GetFiles(Export.TempExportDirectory, "*.dds"))
+            {
+                Console.WriteLine("Live update {0}", liveUpdate);
+            }
             copy.Document.Close();
             Photoshop.Application.ActiveDocument = doc.Document;
 
