@@ -391,6 +391,10 @@ namespace PhotoshopPBR
             Photoshop.Backup.Interval = Convert.ToInt32(Microsoft.Win32.Registry.GetValue(_pbrRegistryKey, "BackupInterval", Photoshop.Backup.Interval));
             Photoshop.Backup.BackupName = Microsoft.Win32.Registry.GetValue(_pbrRegistryKey, "BackupName", Photoshop.Backup.BackupName).ToString();
 
+            // Restored before the controls below, whose handlers store every setting.
+            Photoshop.UseSourceControl = Convert.ToBoolean(Microsoft.Win32.Registry.GetValue(_pbrRegistryKey, "UseSourceControl", Photoshop.UseSourceControl));
+            useSourceControlCtrl.IsChecked = Photoshop.UseSourceControl;
+
             // The backup controls are filled from Photoshop.Backup after it is restored, so the UI
             // and the backup object start in agreement.
             backupEnabledCtrl.IsChecked = Photoshop.Backup.Enabled;
@@ -406,9 +410,6 @@ namespace PhotoshopPBR
                 _backupTimer.Interval = Photoshop.Backup.IntervalInMinutes;
                 _backupTimer.Enabled = Photoshop.Backup.Enabled;
             }
-
-            Photoshop.UseSourceControl = Convert.ToBoolean(Microsoft.Win32.Registry.GetValue(_pbrRegistryKey, "UseSourceControl", Photoshop.UseSourceControl));
-            useSourceControlCtrl.IsChecked = Photoshop.UseSourceControl;
         }
 
         private String GetCurrentVersion()
@@ -1411,6 +1412,9 @@ namespace PhotoshopPBR
         {
             bool convertTifToPsd = true;
 
+            if (!Photoshop.Application.HasActiveDocument)
+                return;
+
             Photoshop.Helpers.BlockRefresh();
 
             // A TIF must become a PSD before conversion. Declining the prompt keeps
@@ -1806,10 +1810,10 @@ namespace PhotoshopPBR
         /// </summary>
         private void OnNumBackupsChanged(object sender, TextChangedEventArgs e)
         {
-            // An empty box is ignored, so the user can clear the field while typing.
-            if (numBackupsCtrl.Text != "")
+            // An empty box, or one that is not a number, is ignored, so the user can clear the
+            // field while typing.
+            if (Int32.TryParse(numBackupsCtrl.Text, out int num))
             {
-                int num = Convert.ToInt32(numBackupsCtrl.Text);
                 if (num > Photoshop.Backup.MaxNumBackups)
                 {
                     num = Photoshop.Backup.MaxNumBackups;
@@ -1905,9 +1909,8 @@ namespace PhotoshopPBR
             // applies the interval itself.
             if (_backupTimer != null)
             {
-                if (backupIntervalCtrl.Text != "")
+                if (Int32.TryParse(backupIntervalCtrl.Text, out int interval))
                 {
-                    int interval = Convert.ToInt32(backupIntervalCtrl.Text);
                     Photoshop.Backup.Interval = interval;
                     _backupTimer.Interval = Photoshop.Backup.IntervalInMinutes;
                     StoreSettings();
