@@ -35,6 +35,16 @@ namespace PhotoshopPBR.Tests
             Assert.Equal("paint", paint.Name);
             Assert.Single(m_helpers.FindLayerGroupByPath(m_doc, "A/B").ArtLayers);
             Assert.Equal("paint", m_helpers.FindLayerByPath(m_doc, "A/B/paint", false).Name);
+            // A plain name is a layer at the document's root.
+            Assert.Null(m_helpers.FindLayerByPath(m_doc, "paint", false));
+            m_helpers.FindLayerByPath(m_doc, "paint");
+            Assert.Equal("paint", m_helpers.FindLayerByPath(m_doc, "paint", false).Name);
+
+            // A layer's visibility is set in the deepest group of the path, not in the first.
+            ArtLayer outer = m_helpers.FindLayerByPath(m_doc, "A/paint");
+            m_helpers.SetLayerVisibilityByPath(m_doc, "A/B", "paint", false);
+            Assert.False(paint.Visible);
+            Assert.True(outer.Visible);
 
             // Showing a group hides its siblings at every level of the path.
             m_helpers.FindLayerGroupByPath(m_doc, "A/D", true);
@@ -67,6 +77,17 @@ namespace PhotoshopPBR.Tests
             Assert.Throws<AdobeInteropException>(() => b.Move(a, ElementPlacement.PlaceAfter));
             b.Move(a, ElementPlacement.PlaceInside);
             Assert.Equal("B", a.LayerSets.Single().Name);
+
+            ArtLayer added = a.Add();
+            Assert.Same(added.ComObject, a.ArtLayers.Single().ComObject);
+        }
+
+        [Fact]
+        public void TheChannelsSetActiveAreReadBackActive()
+        {
+            m_helpers.SetActiveChannels(m_doc, true, false, true, false);
+
+            Assert.Equal(new[] { "Red", "Blue" }, m_doc.ActiveChannels.Cast<Channel>().Select(channel => channel.Name));
         }
     }
 }

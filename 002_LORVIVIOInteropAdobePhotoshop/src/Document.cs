@@ -178,9 +178,9 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         {
             get 
             {
-                // Builds the array from the document's full Channels collection, not from the COM
-                // ActiveChannels property, so what is read back may differ from what was last set.
-                Channels activeChannels = new Channels(m_comObject.Channels);
+                // Builds the array from the COM ActiveChannels property, so what is read back is
+                // what was last set.
+                Channels activeChannels = new Channels(m_comObject.ActiveChannels);
                 return activeChannels.ToArray();
             }
             // The setter passes the array straight to the COM ActiveChannels property.

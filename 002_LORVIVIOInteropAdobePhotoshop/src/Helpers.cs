@@ -96,16 +96,15 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                     string arrayItem = items[i];
                     pathToLayerGroup = pathToLayerGroup + arrayItem + "/";
                 }
-                // A path with no '/' leaves the group path empty, so a layer at the document root
-                // is only found if a top-level group has an empty name.
+                // A path with no '/' leaves the group path empty: the layer is at the document root.
                 string fullPathToLayerGroup = pathToLayerGroup.TrimEnd('/');
                 // Groups are searched with creation turned off, so a missing group along the path
                 // gives null even when createLayer is true.
-                LayerSet foundLayerSet = FindLayerGroupByPath(doc, fullPathToLayerGroup, false);
-                if (foundLayerSet != null)
+                ArtLayers foundLayers = items.Length == 1 ? doc.ArtLayers : FindLayerGroupByPath(doc, fullPathToLayerGroup, false)?.ArtLayers;
+                if (foundLayers != null)
                 {
                     //we've found the layergroup, now look for the layer
-                    foreach (ArtLayer layer in foundLayerSet.ArtLayers)
+                    foreach (ArtLayer layer in foundLayers)
                     {
 
                         // Only the first layer whose name matches is returned. Duplicate names
@@ -120,7 +119,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                     {
                         // The new layer is added to the found group and only then renamed, so it
                         // briefly carries the editor's default name.
-                        ArtLayer newLayer = foundLayerSet.ArtLayers.Add();
+                        ArtLayer newLayer = foundLayers.Add();
                         newLayer.Name = childLayerName;
                         return newLayer;
                     }
@@ -448,9 +447,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                 int trgId = m_app.CharIDToTypeID("Msk ");
                 reference.PutEnumerated(layerId, ordnId, trgId);
                 descriptor.PutReference(descriptorid, reference);
-                // This key is spelled "Mkvs", while CreateFillLayer uses "MkVs". Character IDs are
-                // case sensitive.
-                int mkvsId = m_app.CharIDToTypeID("Mkvs");
+                int mkvsId = m_app.CharIDToTypeID("MkVs");
                 descriptor.PutBoolean(mkvsId, false);
                 m_app.ExecuteAction(classID, descriptor, DialogModes.DisplayNoDialogs);
             }
@@ -742,9 +739,9 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                     foundLayerSet = set;
                     foreach (ArtLayer layer in set.ArtLayers)
                     {
-                        // Layers with this name are searched only in groups at the first level.
-                        // The recursion below changes group visibility only.
-                        if (layer.Name == layerName)
+                        // Layers with this name are searched only in the last group of the path;
+                        // the recursion below reaches it.
+                        if (items.Length == 1 && layer.Name == layerName)
                         {
                             layer.Visible = visibility;
                         }
@@ -764,7 +761,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                     }
                     string parentLayerGroupName = pathToLayerGroup.TrimEnd('/');
                     // The deeper segments hide their sibling groups at each level in the same way.
-                    SetLayerGroupVisibilityByPath(doc, parentLayerGroupName, visibility, foundLayerSet);
+                    SetLayerVisibilityByPath(doc, parentLayerGroupName, layerName, visibility, foundLayerSet);
                 }
             }
         }

@@ -100,9 +100,9 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         /// </returns>
         public ArtLayer Add()
         {
-            // Add is called on the layer set's own COM object, and the returned layer is wrapped
-            // as an ArtLayer.
-            return new ArtLayer(m_comObject.Add());
+            // Add is called on the layer set's art layers collection, and the returned layer is
+            // wrapped as an ArtLayer.
+            return new ArtLayer(m_comObject.ArtLayers.Add());
         }
 
         /// <summary>

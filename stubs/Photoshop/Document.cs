@@ -91,9 +91,10 @@ namespace PhotoshopStandIn
             get { return new Channels(this, m_channels); }
         }
 
-        /// <summary>Sets the channels that Copy and Paste work on; an empty list changes nothing.</summary>
+        /// <summary>The channels that Copy and Paste work on; setting an empty list changes nothing.</summary>
         public object ActiveChannels
         {
+            get { return new Channels(this, m_activeChannels); }
             set
             {
                 List<Channel> channels = ((IEnumerable)value).Cast<Channel>().Distinct().ToList();

@@ -250,12 +250,6 @@ namespace PhotoshopStandIn
             get { return new LayerSets(Doc, this); }
         }
 
-        /// <summary>A new art layer at the top of this set; it becomes active.</summary>
-        public ArtLayer Add()
-        {
-            return ArtLayers.Add();
-        }
-
         /// <summary>Replaces the set by one art layer of the set's name, holding what the set showed.</summary>
         public ArtLayer Merge()
         {
