@@ -35,6 +35,7 @@ namespace PhotoshopPBR.Tests
         public void ExportWritesEveryMapBesideTheDocumentPackingTheMaterialMaps()
         {
             IMasterMaterialDocument doc = Pipeline.SavedDocument();
+            doc.SelectSurface("Fabric", "Velvet");
             doc.SelectSurface("Metal", "Steel");
 
             string[] exported = Export(doc, Quiet(doc));
@@ -47,8 +48,9 @@ namespace PhotoshopPBR.Tests
             Assert.Equal(System.Drawing.Color.FromArgb(196, 199, 200), Pipeline.Pixel(folder + "rock_A.tif"));
             Assert.Equal(System.Drawing.Color.FromArgb(128, 128, 255), Pipeline.Pixel(folder + "rock_N.tif"));
             // Material map A: metalness, roughness, sheen, ambient occlusion (white when empty).
+            // Steel's roughness on top, which its empty modifier leaves as it is; velvet's sheen.
             System.Drawing.Color mapA = Pipeline.Pixel(folder + "rock_MA.tif");
-            Assert.Equal(new[] { 255, 255, 0 }, new int[] { mapA.A, mapA.R, mapA.B });
+            Assert.Equal(System.Drawing.Color.FromArgb(255, 255, 89, 204), mapA);
             // Material map B: detail intensity, detail ID, height (grey when empty), translucency.
             Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0, 128), Pipeline.Pixel(folder + "rock_MB.tif"));
         }
@@ -70,6 +72,8 @@ namespace PhotoshopPBR.Tests
             Assert.Contains(exported, file => file.EndsWith("rock_AA.tif"));
             Assert.DoesNotContain(exported, file => file.EndsWith("rock_O.tif"));
             Assert.Equal(System.Drawing.Color.FromArgb(100, 120, 90, 60), Pipeline.Pixel(exported.Single(file => file.EndsWith("rock_AA.tif"))));
+            // Where no metal surface is, the metalness is black.
+            Assert.Equal(0, Pipeline.Pixel(exported.Single(file => file.EndsWith("rock_MA.tif"))).R);
         }
 
         [Fact]

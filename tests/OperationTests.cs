@@ -42,6 +42,13 @@ namespace PhotoshopPBR.Tests
             Assert.Equal(Color.FromArgb(128, 128, 128), GroupColour(doc, doc.LayerGroup.AmbientOcclusion));
             foreach (string name in new[] { "Normal/Substance Normal", "Height/Substance Height", "Ambient Occlusion/Substance Ambient Occlusion" })
                 Assert.NotNull(Photoshop.Helpers.FindLayerByPath(doc.Document, doc.LayerGroup.Miscellaneous + "/" + name, false));
+
+            // Without the Misc group, the normal creates it; then the height creates its group in it.
+            Pipeline.Group(doc, doc.LayerGroup.Miscellaneous).Delete();
+            Substance.CreateNormalMap(doc, 1.0f);
+            Substance.CreateHeightMap(doc);
+            Assert.NotNull(Photoshop.Helpers.FindLayerByPath(doc.Document, doc.LayerGroup.Normal + "/Substance Normal", false));
+            Assert.NotNull(Photoshop.Helpers.FindLayerByPath(doc.Document, doc.LayerGroup.Height + "/Substance Height", false));
         }
 
         [Fact]

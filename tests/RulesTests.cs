@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using LORVIVIO.Interop.Adobe;
 using LORVIVIO.Pipeline.PBR;
 using Microsoft.Win32;
@@ -36,6 +38,26 @@ namespace PhotoshopPBR.Tests
             Assert.Null(SurfaceManager.GetSurface("Metal", "Cotton"));
             Assert.Null(SurfaceManager.GetSurfaceByMaskColor("1,2,3"));
             Assert.True(SurfaceManager.GetSurface("Fabric.Cotton").IsSheen);
+        }
+
+        [Fact]
+        public void SurfacesReloadWithTheirValuesWhateverTheCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                SurfaceManager.Load();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Surface steel = SurfaceManager.GetSurface("Metal", "Steel");
+            Assert.Equal(89, steel.Roughness.R);
+            Assert.Equal(0.2, steel.RoughnessModifierLimit, 3);
+            Assert.Equal(9, SurfaceManager.GetAllSurfaces().Count);
         }
 
         [Fact]

@@ -671,7 +671,7 @@ namespace LORVIVIO.Pipeline.PBR
                 SelectSurfaceModifier(surface);
 
                 // If the surface has an albedo color and it is metal
-                if (surface.IsMetal && surface.AlbedoColor.R != 0 && surface.AlbedoColor.G != 0 && surface.AlbedoColor.B != 0)
+                if (surface.IsMetal && (surface.AlbedoColor.R != 0 || surface.AlbedoColor.G != 0 || surface.AlbedoColor.B != 0))
                 {
                     helpers.CreateSelectionFromLayerMask();
                     LayerSet albedoSet = helpers.FindLayerGroupByPath(Document, LayerGroup.Albedo, false, null) as LayerSet;

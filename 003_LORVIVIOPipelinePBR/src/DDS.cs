@@ -31,7 +31,7 @@ namespace LORVIVIO.Pipeline.PBR
         {
             // The output sits beside the input with the extension swapped, so an existing DDS of
             // the same name is overwritten.
-            String ddsFilename = String.Format(@"{0}\{1}.dds", Path.GetDirectoryName(tgaFilename), Path.GetFileNameWithoutExtension(tgaFilename));
+            String ddsFilename = Path.Combine(Path.GetDirectoryName(tgaFilename), Path.GetFileNameWithoutExtension(tgaFilename) + ".dds");
 
             StringBuilder sb = new StringBuilder();
             foreach (DDSInputOption option in inputOptions)
@@ -59,6 +59,7 @@ namespace LORVIVIO.Pipeline.PBR
             // path may not exist if compression failed.
             process.Start();
             process.WaitForExit();
+            process.Dispose();
 
             return ddsFilename;
         }

@@ -219,9 +219,11 @@ namespace LORVIVIO.Pipeline.PBR
                     Rectangle rect = new Rectangle((id * DETAIL_MAP_WIDTH), 0, DETAIL_MAP_WIDTH, DETAIL_MAP_HEIGHT);
                     Bitmap detailMapThumbnail = thumbnailImage.Clone(rect, thumbnailImage.PixelFormat);
                     detailMap.SetThumbnail(detailMapThumbnail);
+                    detailMapThumbnail.Dispose();
 
                     group.Add(detailMap);
                 }
+                thumbnailImage.Dispose();
 
                 // Group names must be unique; a repeated Name throws ArgumentException.
                 m_detailMapGroups.Add(groupName, group);

@@ -144,15 +144,17 @@ namespace LORVIVIO.Pipeline.PBR
 
 
             List<String> exportedFiles = new List<string>();
+            // The maps the caller asked for; each document's empty groups turn them off for it alone.
+            bool exportAlbedo = options.ExportAlbedo, exportAlpha = options.ExportAlpha, exportEmissive = options.ExportEmissive,
+                exportMaterialMapA = options.ExportMaterialMapA, exportMaterialMapB = options.ExportMaterialMapB, exportNormal = options.ExportNormal;
             foreach (IMasterMaterialDocument masterMaterialDoc in docs)
             {
                 // Passing false shows the message box for an unsaved document. Invalid documents
                 // are skipped silently beyond that.
                 if (IsValidToExport(masterMaterialDoc, false))
                 {
-                    // The same options object is reused for every document and changed in place. A
-                    // map turned off because one document had an empty group stays off for every
-                    // later document and for the caller.
+                    // The same options object is reused for every document and changed in place;
+                    // each document's flags start again from the caller's.
                     options.Name = masterMaterialDoc.Document.Name;
                     options.FullName = masterMaterialDoc.Document.FullName;
 
@@ -161,27 +163,27 @@ namespace LORVIVIO.Pipeline.PBR
                     IMasterMaterialDocument copyDoc = MasterMaterialDocumentFactory.FromPhotoshopDocument(masterMaterialDoc.Document.Duplicate(_exportDocName, false));
                     Photoshop.Application.ActiveDocument = copyDoc.Document;
 
-                    if (options.ExportAlbedo)
+                    if (exportAlbedo)
                     {
                         options.ExportAlbedo = !Photoshop.IsLayerGroupEmpty(copyDoc.Document, copyDoc.LayerGroup.Albedo);
                     }
                     
-                    if (options.ExportAlpha)
+                    if (exportAlpha)
                     {
                         options.ExportAlpha = !Photoshop.IsLayerGroupEmpty(copyDoc.Document, copyDoc.LayerGroup.Alpha);
                     }
                     
-                    if (options.ExportEmissive)
+                    if (exportEmissive)
                     {
                         options.ExportEmissive = !Photoshop.IsLayerGroupEmpty(copyDoc.Document, copyDoc.LayerGroup.Emissive);
                     }
                     
-                    if (options.ExportMaterialMapA)
+                    if (exportMaterialMapA)
                     {
                         options.ExportMaterialMapA = !Photoshop.IsLayerGroupEmpty(copyDoc.Document, copyDoc.LayerGroup.Material);
                     }
                     
-                    if (options.ExportMaterialMapB)
+                    if (exportMaterialMapB)
                     {
                         // Map B is exported if any one of translucency, height or detail ID has
                         // content.
@@ -190,7 +192,7 @@ namespace LORVIVIO.Pipeline.PBR
                                                       !Photoshop.IsLayerGroupEmpty(copyDoc.Document, copyDoc.LayerGroup.DetailMapsID));
                     }
 
-                    if (options.ExportNormal)
+                    if (exportNormal)
                     {
                         options.ExportNormal = !Photoshop.IsLayerGroupEmpty(copyDoc.Document, copyDoc.LayerGroup.Normal);
                     }
@@ -376,9 +378,9 @@ namespace LORVIVIO.Pipeline.PBR
                     if (surface.RoughnessModifierLayer.ArtLayers.Count == 0)
                     {
                         doc.Document.ActiveLayer = surface.RoughnessModifierLayer;
-                        // An empty modifier group gets mid-grey (128), which adds nothing under
-                        // the lighter color blend below.
-                        ArtLayer solidColorLayer = Photoshop.Helpers.CreateFillLayer(doc.Document, 128, 128, 128);
+                        // An empty modifier group gets black, which adds nothing under the
+                        // lighter color blend below.
+                        ArtLayer solidColorLayer = Photoshop.Helpers.CreateFillLayer(doc.Document, 0, 0, 0);
                         solidColorLayer.Move(surface.RoughnessModifierLayer, ElementPlacement.PlaceInside);
                     }
                     ArtLayer mergedLayer = surface.RoughnessModifierLayer.Merge();
@@ -408,10 +410,10 @@ namespace LORVIVIO.Pipeline.PBR
                 doc.DisplaySheen();
                 LayerSet materialLayerSet = Photoshop.Helpers.FindLayerGroupByPath(doc.Document, doc.LayerGroup.Material);
                 doc.Document.ActiveLayer = materialLayerSet;
-                // A black fill is placed above the material group, so areas without sheen export
+                // A black fill is placed below the material group, so areas without sheen export
                 // as 0.
                 ArtLayer solidColorLayer = Photoshop.Helpers.CreateFillLayer(doc.Document, 0, 0, 0);
-                solidColorLayer.Move(materialLayerSet, ElementPlacement.PlaceBefore);
+                solidColorLayer.Move(materialLayerSet, ElementPlacement.PlaceAfter);
                 TiffSaveOptions saveOptions = new TiffSaveOptions();
                 saveOptions.AlphaChannels = true;
                 saveOptions.Layers = false;
@@ -589,7 +591,7 @@ namespace LORVIVIO.Pipeline.PBR
             if (Photoshop.Application.IsConnected())
             {
                 // A locked black layer is reused or created so that non-metal areas export as 0.
-                ArtLayer metalnessExportBGLayer = Photoshop.Helpers.FindLayerByPath(doc.Document, string.Format("{0}/DO NOT PAINT - FOR EXPORT ONLY", doc.LayerGroup.Material));
+                ArtLayer metalnessExportBGLayer = Photoshop.Helpers.FindLayerByPath(doc.Document, string.Format("{0}/DO NOT PAINT - FOR EXPORT ONLY", doc.LayerGroup.Material), false);
                 LayerSet materialLayerSet = doc.GetMaterialLayerSet();
                 if (metalnessExportBGLayer == null)
                 {
@@ -601,9 +603,9 @@ namespace LORVIVIO.Pipeline.PBR
                 {
                     metalnessExportBGLayer.Visible = true;
                     metalnessExportBGLayer.AllLocked = true;
-                    // The layer is moved above the material group, in the same way as the sheen
+                    // The layer is moved below the material group, in the same way as the sheen
                     // black fill.
-                    metalnessExportBGLayer.Move(materialLayerSet, ElementPlacement.PlaceBefore);
+                    metalnessExportBGLayer.Move(materialLayerSet, ElementPlacement.PlaceAfter);
                 }
                 
                 doc.SetLayerFillColorsToMetalness();

@@ -353,10 +353,10 @@ namespace LORVIVIO.Pipeline.PBR
                 // Handle the source control
                 if (UseSourceControl)
                 {
+                    // A separate connection is made here rather than reusing _p4, and closed after.
+                    P4 p4Conn = new P4();
                     try
                     {
-                        // A separate connection is made here rather than reusing _p4.
-                        P4 p4Conn = new P4();
                         p4Conn.Connect();
 
                         // We can't "rename" the file in Perforce, so we have to add a PSD and delete the original TIF
@@ -375,7 +375,11 @@ namespace LORVIVIO.Pipeline.PBR
                         // False here means the PSD already exists on disk but the Perforce add or
                         // delete failed.
                         return false;
-                    }                    
+                    }
+                    finally
+                    {
+                        p4Conn.Disconnect();
+                    }
                 }
                 else
                 {

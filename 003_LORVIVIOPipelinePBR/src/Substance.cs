@@ -213,8 +213,7 @@ namespace LORVIVIO.Pipeline.PBR
 
 
         /// <summary>
-        /// Unlike the AO method, this one creates no missing groups: if Misc or the Substance
-        /// Height layer is absent, the code below dereferences null.
+        /// A missing Misc or Height group is created, and the Substance Height layer in it.
         /// </summary>
         public static void CreateHeightMap(IMasterMaterialDocument doc)
         {
@@ -255,8 +254,8 @@ namespace LORVIVIO.Pipeline.PBR
                     tempDoc.Close(SaveOptions.DoNotSaveChanges);
 
                     Photoshop.Application.ActiveDocument = doc.Document;
+					LayerSet heightGroup = Photoshop.Helpers.FindLayerGroupByPath(doc.Document, doc.LayerGroup.Height, true);
                     ArtLayer artlayer = Photoshop.Helpers.FindLayerByPath(doc.Document, doc.LayerGroup.Height + "/Substance Height");
-					LayerSet heightGroup = Photoshop.Helpers.FindLayerGroupByPath(doc.Document, doc.LayerGroup.Height);
                     LayerSet misc = Photoshop.Helpers.FindLayerGroupByPath(doc.Document, doc.LayerGroup.Miscellaneous);
 
 					misc.Visible = true;
@@ -320,10 +319,10 @@ namespace LORVIVIO.Pipeline.PBR
                     tempDoc.Close(SaveOptions.DoNotSaveChanges);
 
                     Photoshop.Application.ActiveDocument = doc.Document;
-                    // As in CreateHeightMap, the Substance Normal layer and Misc must already
-                    // exist.
+                    // As in CreateHeightMap, a missing Misc or Normal group is created, and the
+                    // Substance Normal layer in it.
+					LayerSet normalGroup = Photoshop.Helpers.FindLayerGroupByPath(doc.Document, doc.LayerGroup.Normal, true);
                     ArtLayer artlayer = Photoshop.Helpers.FindLayerByPath(doc.Document, doc.LayerGroup.Normal + "/Substance Normal");
-					LayerSet normalGroup = Photoshop.Helpers.FindLayerGroupByPath(doc.Document, doc.LayerGroup.Normal);
                     LayerSet misc = Photoshop.Helpers.FindLayerGroupByPath(doc.Document, doc.LayerGroup.Miscellaneous);
 
 					misc.Visible = true;

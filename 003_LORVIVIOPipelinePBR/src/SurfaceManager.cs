@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 
@@ -51,13 +52,13 @@ namespace LORVIVIO.Pipeline.PBR
 
         #region Load
         /// <summary>
-        /// Calling Load again clears the groups but not _allSurfaces, so on a reload every mask
-        /// already seen is reported as a duplicate and dropped from its group.
+        /// Calling Load again clears the groups and the surfaces by mask, then reads the file anew.
         /// </summary>
         public static void Load()
         {
             string surfaceFilename = _materialsRoot + "\\materialSurfaces.xml";
             _surfaceGroups.Clear();
+            _allSurfaces.Clear();
 
             // Perforce magic
             if (Photoshop.UseSourceControl)
@@ -84,17 +85,17 @@ namespace LORVIVIO.Pipeline.PBR
                 string groupName = groupNode.Attributes[0].Value;
                 SurfaceGroup surfaceGroup = new SurfaceGroup(groupName);
 
-                // Surfaces
-                foreach (XmlNode surfaceNode in groupNode.ChildNodes)
+                // Surfaces (comments among them are passed over)
+                foreach (XmlNode surfaceNode in groupNode.ChildNodes.OfType<XmlElement>())
                 {
                     string surfaceName = surfaceNode.Attributes["name"].Value;
                     string maskRGB = surfaceNode.Attributes["maskRGB"].Value;
-                    // float.Parse uses the current culture, so "0.5" can fail to parse on a
-                    // machine that uses comma as the decimal separator.
-                    float roughness = float.Parse(surfaceNode.Attributes["roughness"].Value);
-                    float metalness = float.Parse(surfaceNode.Attributes["metalness"].Value);
-                    float sheen = float.Parse(surfaceNode.Attributes["sheen"].Value);
-                    float roughnessModLimit = float.Parse(surfaceNode.Attributes["roughnessModLimit"].Value);
+                    // The file's values use "." as the decimal separator, whatever the machine's
+                    // culture.
+                    float roughness = float.Parse(surfaceNode.Attributes["roughness"].Value, CultureInfo.InvariantCulture);
+                    float metalness = float.Parse(surfaceNode.Attributes["metalness"].Value, CultureInfo.InvariantCulture);
+                    float sheen = float.Parse(surfaceNode.Attributes["sheen"].Value, CultureInfo.InvariantCulture);
+                    float roughnessModLimit = float.Parse(surfaceNode.Attributes["roughnessModLimit"].Value, CultureInfo.InvariantCulture);
 
                     string[] maskRGBArr = maskRGB.Split(',');
                     List<int> maskRGBList = new List<int>();
@@ -135,11 +136,11 @@ namespace LORVIVIO.Pipeline.PBR
                     List<string> filenames = new List<string>();
 
                     DirectoryInfo directoryInfo = new DirectoryInfo(_imagesRoot);
-                    // The wildcard picks up every variant image, such as "Group.Name_02.png"; when
-                    // there are none, the single default image is used so ImageFilename always has
-                    // an entry.
-                    string filename = $"{groupName}.{surfaceName}*.png";
-                    FileInfo[] filenamesInfo = directoryInfo.GetFiles(filename);
+                    // The image "Group.Name.png" and every variant image, such as "Group.Name_02.png";
+                    // when there are none, the single default image is used so ImageFilename always
+                    // has an entry.
+                    string filename = $"{groupName}.{surfaceName}";
+                    FileInfo[] filenamesInfo = directoryInfo.GetFiles(filename + ".png").Concat(directoryInfo.GetFiles(filename + "_*.png")).ToArray();
                     if(filenamesInfo.Length == 0)
                     {
                         filenames.Add(_defaultImage);

@@ -18,6 +18,10 @@ namespace LORVIVIO.SourceControl.Perforce
         {
         }
 
+        public void Disconnect()
+        {
+        }
+
         public bool Exists(string filename)
         {
             return File.Exists(filename);

@@ -1,7 +1,8 @@
 // A plain stand-in for Adobe Photoshop's automation objects, used where Photoshop cannot run:
 // a document and what hangs from it (info, channels, selection, path items). Its pixels are
 // plain: the whole image is one flat colour, that of its topmost visible filled art layer
-// inside visible sets, else white; each alpha channel holds one value.
+// inside visible sets (blended with the one below where it is in Lighter Color mode), else white;
+// each alpha channel holds one value.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -17,6 +17,8 @@ namespace PhotoshopStandIn
     {
         // ElementPlacement values.
         internal const int PlaceInside = 0, PlaceAtBeginning = 1, PlaceAtEnd = 2, PlaceBefore = 3, PlaceAfter = 4;
+        // BlendMode value.
+        private const int LighterColor = 27;
 
         private int m_blendMode;
 
@@ -146,17 +148,30 @@ namespace PhotoshopStandIn
             return layer;
         }
 
-        /// <summary>The colour of the topmost visible filled art layer among these, looking inside visible sets.</summary>
+        /// <summary>
+        /// The colour of the topmost visible filled art layer among these, looking inside visible
+        /// sets; an art layer in Lighter Color mode shows, by its fill opacity, the lighter (by the
+        /// sum of its components) of its colour and the one below it.
+        /// </summary>
         internal static Rgb? TopColour(IEnumerable<Layer> layers)
         {
-            foreach (Layer layer in layers)
+            List<Layer> list = layers.ToList();
+            for (int i = 0; i < list.Count; i++)
             {
+                Layer layer = list[i];
                 if (!layer.Visible)
                     continue;
-                LayerSet set = layer as LayerSet;
-                Rgb? colour = set != null ? TopColour(set.Layers) : ((ArtLayer)layer).Colour;
-                if (colour.HasValue)
+                ArtLayer art = layer as ArtLayer;
+                Rgb? colour = art != null ? art.Colour : TopColour(((LayerSet)layer).Layers);
+                if (!colour.HasValue)
+                    continue;
+                Rgb? below = art != null && Convert.ToInt32(art.BlendMode) == LighterColor ? TopColour(list.Skip(i + 1)) : null;
+                if (!below.HasValue)
                     return colour;
+                Rgb top = colour.Value, under = below.Value;
+                Rgb lighter = top.R + top.G + top.B > under.R + under.G + under.B ? top : under;
+                double fill = art.FillOpacity / 100.0;
+                return new Rgb(under.R + (lighter.R - under.R) * fill, under.G + (lighter.G - under.G) * fill, under.B + (lighter.B - under.B) * fill);
             }
             return null;
         }
