@@ -38,7 +38,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         /// </summary>
         public ActionDescriptor GetObjectValue(int index)
         {
-            return new ActionDescriptor(((dynamic)m_comObject).GetObjectValue(index));
+            return new ActionDescriptor(m_comObject.GetObjectValue(index));
         }
         #endregion
     }

@@ -25,7 +25,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         /// </summary>
         public void PutProperty(int desiredClass, int value)
         {
-            ((dynamic)m_comObject).PutProperty(desiredClass, value);
+            m_comObject.PutProperty(desiredClass, value);
         }
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         /// </summary>
         public void PutName(int desiredClass, string value)
         {
-            ((dynamic)m_comObject).PutName(desiredClass, value);
+            m_comObject.PutName(desiredClass, value);
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         /// </summary>
         public void PutEnumerated(int desiredClass, int enumType, int value)
         {
-            ((dynamic)m_comObject).PutEnumerated(desiredClass, enumType, value);
+            m_comObject.PutEnumerated(desiredClass, enumType, value);
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         /// </summary>
         public void PutClass(int desiredClass)
         {
-            ((dynamic)m_comObject).PutClass(desiredClass);
+            m_comObject.PutClass(desiredClass);
         }
         #endregion
     }

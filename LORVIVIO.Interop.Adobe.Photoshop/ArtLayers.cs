@@ -30,8 +30,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         {
             // Creates the layer in the open document first, then appends its wrapper, so the list
             // stays in step with the editor only while all additions go through this method.
-            Object artLayerComObject = (m_comObject as dynamic).Add();
-            ArtLayer artLayer = new ArtLayer(artLayerComObject);
+            ArtLayer artLayer = new ArtLayer((m_comObject as dynamic).Add());
             base.Add(artLayer);
             return artLayer;
         }

@@ -25,8 +25,8 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         {
             // Bound at run time through dynamic, so a missing member or a wrong type surfaces as a
             // RuntimeBinderException only when this runs.
-            get { return ((dynamic)m_comObject).Name; }
-            set { ((dynamic)m_comObject).Name = value; }
+            get { return m_comObject.Name; }
+            set { m_comObject.Name = value; }
         }
 
         /// <summary>
@@ -34,8 +34,8 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         /// </summary>
         public bool Visible
         {
-            get { return ((dynamic)m_comObject).Visible; }
-            set { ((dynamic)m_comObject).Visible = value; }
+            get { return m_comObject.Visible; }
+            set { m_comObject.Visible = value; }
         }
 
         #endregion

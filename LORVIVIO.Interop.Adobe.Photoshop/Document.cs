@@ -43,11 +43,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                 // a failed lookup from a null name.
                 try
                 {
-                    String fullname = m_comObject.FullName;
-                    // Both branches give the same value; the result is null only when the COM
-                    // property itself returns null.
-                    return (fullname == null)
-                        ? null : fullname;
+                    return m_comObject.FullName;
                 }
                 catch (Exception)
                 {
@@ -180,8 +176,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
             {
                 // Builds the array from the COM ActiveChannels property, so what is read back is
                 // what was last set.
-                Channels activeChannels = new Channels(m_comObject.ActiveChannels);
-                return activeChannels.ToArray();
+                return new Channels(m_comObject.ActiveChannels).ToArray();
             }
             // The setter passes the array straight to the COM ActiveChannels property.
             set { m_comObject.ActiveChannels = value; }
@@ -240,42 +235,42 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
             // Builds the action-descriptor form of a crop so the bounds, rotation angle and
             // aspect-ratio mode can be passed in one ExecuteAction call; a new Application wrapper
             // is created for the ID lookups and the call.
-            int cid = app.CharIDToTypeID("Crop");
-            ActionDescriptor descriptor1 = new ActionDescriptor();
+            int classID = app.CharIDToTypeID("Crop");
+            ActionDescriptor descriptor = new ActionDescriptor();
             // The four edges go into a nested descriptor, which is stored on the outer one as a
             // rectangle object under this key.
-            int cir = app.CharIDToTypeID("T   ");
-            ActionDescriptor descriptor2 = new ActionDescriptor();
+            int toKeyID = app.CharIDToTypeID("T   ");
+            ActionDescriptor rectangleDescriptor = new ActionDescriptor();
             // All four edges are tagged with the pixel unit, so left, top, right and bottom are
             // read as pixel coordinates whatever the document's ruler units are.
-            int uid = app.CharIDToTypeID("#Pxl");
-            int top2 = app.CharIDToTypeID("Top ");
-            descriptor2.PutUnitDouble(top2, uid, top);
-            int left2 = app.CharIDToTypeID("Left");
-            descriptor2.PutUnitDouble(left2, uid, left);
-            int btom = app.CharIDToTypeID("Btom");
-            descriptor2.PutUnitDouble(btom, uid, bottom);
-            int rght = app.CharIDToTypeID("Rght");
-            descriptor2.PutUnitDouble(rght, uid, right);
-            int rectangle = app.CharIDToTypeID("Rctn");
-            descriptor1.PutObject(cir, rectangle, descriptor2);
-            int cirk = app.CharIDToTypeID("Angl");
-            int pAng = app.CharIDToTypeID("#Ang");
+            int pixelUnitID = app.CharIDToTypeID("#Pxl");
+            int topID = app.CharIDToTypeID("Top ");
+            rectangleDescriptor.PutUnitDouble(topID, pixelUnitID, top);
+            int leftID = app.CharIDToTypeID("Left");
+            rectangleDescriptor.PutUnitDouble(leftID, pixelUnitID, left);
+            int bottomID = app.CharIDToTypeID("Btom");
+            rectangleDescriptor.PutUnitDouble(bottomID, pixelUnitID, bottom);
+            int rightID = app.CharIDToTypeID("Rght");
+            rectangleDescriptor.PutUnitDouble(rightID, pixelUnitID, right);
+            int rectangleID = app.CharIDToTypeID("Rctn");
+            descriptor.PutObject(toKeyID, rectangleID, rectangleDescriptor);
+            int angleID = app.CharIDToTypeID("Angl");
+            int angleUnitID = app.CharIDToTypeID("#Ang");
             // The angle is tagged with the angle unit; the default of 0 gives an unrotated crop.
-            descriptor1.PutUnitDouble(cirk, pAng, angle);
-            int dlt = app.CharIDToTypeID("Dlt ");
+            descriptor.PutUnitDouble(angleID, angleUnitID, angle);
+            int deleteID = app.CharIDToTypeID("Dlt ");
             // The Boolean stored under this key is always true here.
-            descriptor1.PutBoolean(dlt, true);
+            descriptor.PutBoolean(deleteID, true);
             int keyMode = app.StringIDToTypeID("cropAspectRatioModeKey");
-            int pureAspectRatio = app.StringIDToTypeID("cropAspectRatioModeClass");
-            int pureAspectRatio2 = app.StringIDToTypeID("pureAspectRatio");
+            int aspectRatioModeClassID = app.StringIDToTypeID("cropAspectRatioModeClass");
+            int pureAspectRatioID = app.StringIDToTypeID("pureAspectRatio");
             // Always sends the pure-aspect-ratio crop mode; callers cannot choose another mode.
-            descriptor1.PutEnumerated(keyMode, pureAspectRatio, pureAspectRatio2);
-            int dltCrop = app.CharIDToTypeID("CnsP");
+            descriptor.PutEnumerated(keyMode, aspectRatioModeClassID, pureAspectRatioID);
+            int constrainProportionsID = app.CharIDToTypeID("CnsP");
             // The Boolean stored under this key is always false here.
-            descriptor1.PutBoolean(dltCrop, false);
+            descriptor.PutBoolean(constrainProportionsID, false);
             // Runs with dialogs suppressed so automation does not stop for user input.
-            app.ExecuteAction(cid, descriptor1, DialogModes.DisplayNoDialogs);
+            app.ExecuteAction(classID, descriptor, DialogModes.DisplayNoDialogs);
         }
 
         /// <summary>
@@ -291,9 +286,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         {
             // The duplicate is a separate document with its own wrapper; closing or saving it does
             // not affect this one.
-            Document newDoc = new Document(
-                m_comObject.Duplicate(name, mergeLayersOnly));
-            return newDoc;
+            return new Document(m_comObject.Duplicate(name, mergeLayersOnly));
         }
 
         /// <summary>
@@ -343,8 +336,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         {
             // The COM result is always wrapped as an ArtLayer; with the default, the paste goes
             // into the current selection.
-            ArtLayer pastedLayer = new ArtLayer(m_comObject.Paste(intoSelection));
-            return (pastedLayer);
+            return new ArtLayer(m_comObject.Paste(intoSelection));
         }
 
         /// <summary>

@@ -38,9 +38,9 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
             // Builds a fresh COM colour, so this instance is not tied to any existing document
             // colour.
             this.m_comObject = Microsoft.VisualBasic.Interaction.CreateObject("Photoshop.HSBColor");
-            ((dynamic)m_comObject).Brightness = brightness;
-            ((dynamic)m_comObject).Hue = hue;
-            ((dynamic)m_comObject).Saturation = saturation;
+            m_comObject.Brightness = brightness;
+            m_comObject.Hue = hue;
+            m_comObject.Saturation = saturation;
         }
 
         /// <summary>
@@ -51,8 +51,8 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         {
             // The dynamic result is converted to double on return, so a non-numeric COM value
             // fails here rather than at the call site.
-            get { return ((dynamic)m_comObject).Brightness; }
-            set { ((dynamic)m_comObject).Brightness = value; }
+            get { return m_comObject.Brightness; }
+            set { m_comObject.Brightness = value; }
         }
 
         /// <summary>
@@ -61,8 +61,8 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         /// <value>The hue.</value>
         public double Hue
         {
-            get { return ((dynamic)m_comObject).Hue; }
-            set { ((dynamic)m_comObject).Hue = value; }
+            get { return m_comObject.Hue; }
+            set { m_comObject.Hue = value; }
         }
 
         /// <summary>
@@ -71,8 +71,8 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
         /// <value>The saturation.</value>
         public double Saturation
         {
-            get { return ((dynamic)m_comObject).Saturation; }
-            set { ((dynamic)m_comObject).Saturation = value; }
+            get { return m_comObject.Saturation; }
+            set { m_comObject.Saturation = value; }
         }
     }
 }

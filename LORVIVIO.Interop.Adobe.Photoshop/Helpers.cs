@@ -59,18 +59,18 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
             int keyID = m_app.CharIDToTypeID("null");
             ActionReference reference = new ActionReference();
             int typeID = m_app.CharIDToTypeID("Prpr");
-            int stringID = m_app.StringIDToTypeID("colorSettings");
-            reference.PutProperty(typeID, stringID);
+            int colorSettingsID = m_app.StringIDToTypeID("colorSettings");
+            reference.PutProperty(typeID, colorSettingsID);
             int cappid = m_app.CharIDToTypeID("capp");
             int ordnid = m_app.CharIDToTypeID("Ordn");
             int trgtid = m_app.CharIDToTypeID("Trgt");
             reference.PutEnumerated(cappid, ordnid, trgtid);
             descriptor.PutReference(keyID, reference);
-            int keyID2 = m_app.CharIDToTypeID("T   ");
-            ActionDescriptor descriptor2 = new ActionDescriptor();
-            int keyID3 = m_app.CharIDToTypeID("Usng");
-            descriptor2.PutPath(keyID3, colorSettingsFilename);
-            descriptor.PutObject(keyID2, stringID, descriptor2);
+            int toKeyID = m_app.CharIDToTypeID("T   ");
+            ActionDescriptor colorSettingsDescriptor = new ActionDescriptor();
+            int usingKeyID = m_app.CharIDToTypeID("Usng");
+            colorSettingsDescriptor.PutPath(usingKeyID, colorSettingsFilename);
+            descriptor.PutObject(toKeyID, colorSettingsID, colorSettingsDescriptor);
             m_app.ExecuteAction(classID, descriptor, DialogModes.DisplayNoDialogs);
         }
 
@@ -93,8 +93,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                 string pathToLayerGroup = "";
                 for (int i = 0; i < items.Length - 1; i++)
                 {
-                    string arrayItem = items[i];
-                    pathToLayerGroup = pathToLayerGroup + arrayItem + "/";
+                    pathToLayerGroup = pathToLayerGroup + items[i] + "/";
                 }
                 // A path with no '/' leaves the group path empty: the layer is at the document root.
                 string fullPathToLayerGroup = pathToLayerGroup.TrimEnd('/');
@@ -115,7 +114,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                         }
                     }
                     //we didn't find the layer - if specified, create the layer and return it.
-                    if (createLayer == true)
+                    if (createLayer)
                     {
                         // The new layer is added to the found group and only then renamed, so it
                         // briefly carries the editor's default name.
@@ -167,7 +166,7 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
 
             if (foundLayerSet == null)
             {
-                if (create == true)
+                if (create)
                 {
                     // When create is set, only the current segment is added here. Deeper segments
                     // are then resolved by the recursive call, so each missing group on the path
@@ -185,13 +184,12 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                     string pathToLayerGroup = "";
                     for (int i = 1; i < items.Length; i++)
                     {
-                        string arrayItem = items[i];
-                        pathToLayerGroup = pathToLayerGroup + arrayItem + "/";
+                        pathToLayerGroup = pathToLayerGroup + items[i] + "/";
                     }
-                    string parentLayerGroupName = pathToLayerGroup.TrimEnd('/');
+                    string remainingPath = pathToLayerGroup.TrimEnd('/');
                     // The remaining segments are joined back together and resolved inside the
                     // found group, which carries the create flag down to every level.
-                    return FindLayerGroupByPath(doc, parentLayerGroupName, create, foundLayerSet);
+                    return FindLayerGroupByPath(doc, remainingPath, create, foundLayerSet);
                 }
             }
 
@@ -222,13 +220,12 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                 int trgtid = m_app.CharIDToTypeID("Trgt");
                 reference.PutEnumerated(cappid, ordnid, trgtid);
                 descriptor.PutReference(keyID, reference);
-                int keyID2 = m_app.CharIDToTypeID("T   ");
-                ActionDescriptor descriptor2 = new ActionDescriptor();
-                int keyID3 = m_app.StringIDToTypeID("performance");
-                int stringID = m_app.StringIDToTypeID("accelerated");
-                descriptor2.PutEnumerated(keyID3, keyID3, stringID);
-                int keyID4 = m_app.CharIDToTypeID("PbkO");
-                descriptor.PutObject(keyID2, keyID4, descriptor2);
+                int toKeyID = m_app.CharIDToTypeID("T   ");
+                ActionDescriptor playbackOptionsDescriptor = new ActionDescriptor();
+                int performanceID = m_app.StringIDToTypeID("performance");
+                int acceleratedID = m_app.StringIDToTypeID("accelerated");
+                playbackOptionsDescriptor.PutEnumerated(performanceID, performanceID, acceleratedID);
+                descriptor.PutObject(toKeyID, propID, playbackOptionsDescriptor);
                 m_app.ExecuteAction(classID, descriptor, DialogModes.DisplayNoDialogs);
             }
         }
@@ -270,23 +267,20 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                 typeDescriptor.PutObject(clrId, rgbcId, colorDescriptor);
                 int solidColorID = m_app.StringIDToTypeID("solidColorLayer");
                 usingSettingsDescriptor.PutObject(typeID, solidColorID, typeDescriptor);
-                int contentLayerID2 = m_app.StringIDToTypeID("contentLayer");
-                fillLayerDescriptor.PutObject(usingID, contentLayerID2, usingSettingsDescriptor);
+                fillLayerDescriptor.PutObject(usingID, contentLayerID, usingSettingsDescriptor);
                 m_app.ExecuteAction(classID, fillLayerDescriptor, DialogModes.DisplayNoDialogs);
 
                 //Hide the resulting selection
-                int setId = m_app.CharIDToTypeID("slct");
-                ActionDescriptor desc60 = new ActionDescriptor();
-                int desc60Id = m_app.CharIDToTypeID("null");
-                ActionReference nullReference = new ActionReference();
+                int selectID = m_app.CharIDToTypeID("slct");
+                ActionDescriptor selectMaskDescriptor = new ActionDescriptor();
+                ActionReference maskReference = new ActionReference();
                 int chnlId = m_app.CharIDToTypeID("Chnl");
-                int chnlId2 = m_app.CharIDToTypeID("Chnl");
                 int mskId = m_app.CharIDToTypeID("Msk ");
-                nullReference.PutEnumerated(chnlId, chnlId2, mskId);
-                desc60.PutReference(desc60Id, nullReference);
+                maskReference.PutEnumerated(chnlId, chnlId, mskId);
+                selectMaskDescriptor.PutReference(keyID, maskReference);
                 int mkvsId = m_app.CharIDToTypeID("MkVs");
-                desc60.PutBoolean(mkvsId, false);
-                m_app.ExecuteAction(setId, desc60, DialogModes.DisplayNoDialogs);
+                selectMaskDescriptor.PutBoolean(mkvsId, false);
+                m_app.ExecuteAction(selectID, selectMaskDescriptor, DialogModes.DisplayNoDialogs);
 
                 //Invert the layer mask
                 if (invertMask)
@@ -310,51 +304,51 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
             ActionDescriptor descriptor = new ActionDescriptor();
             int keyID = m_app.CharIDToTypeID("null");
             ActionReference reference = new ActionReference();
-            int classID2 = m_app.CharIDToTypeID("Lyr ");
+            int layerClassID = m_app.CharIDToTypeID("Lyr ");
             int enumType = m_app.CharIDToTypeID("Ordn");
             int enumValue = m_app.CharIDToTypeID("Trgt");
-            reference.PutEnumerated(classID2, enumType, enumValue);
+            reference.PutEnumerated(layerClassID, enumType, enumValue);
             descriptor.PutReference(keyID, reference);
-            int typeID = m_app.CharIDToTypeID("T   ");
+            int toKeyID = m_app.CharIDToTypeID("T   ");
             ActionDescriptor uiColorDescriptor = new ActionDescriptor();
             int colorKeyID = m_app.CharIDToTypeID("Clr ");
             // Any LayerUIColor value not covered by the switch falls back to "None", which clears
             // the panel colour.
-            string enumTypeStr = "None";
+            string colorCharID = "None";
 
             switch (uiColor)
             {
                 case LayerUIColor.NoColor:
-                    enumTypeStr = "None";
+                    colorCharID = "None";
                     break;
                 case LayerUIColor.Red:
-                    enumTypeStr = "Rd  ";
+                    colorCharID = "Rd  ";
                     break;
                 case LayerUIColor.Orange:
-                    enumTypeStr = "Orng";
+                    colorCharID = "Orng";
                     break;
                 case LayerUIColor.Yellow:
-                    enumTypeStr = "Ylw ";
+                    colorCharID = "Ylw ";
                     break;
                 case LayerUIColor.Green:
-                    enumTypeStr = "Grn ";
+                    colorCharID = "Grn ";
                     break;
                 case LayerUIColor.Blue:
-                    enumTypeStr = "Bl  ";
+                    colorCharID = "Bl  ";
                     break;
                 case LayerUIColor.Violet:
-                    enumTypeStr = "Vlt ";
+                    colorCharID = "Vlt ";
                     break;
                 case LayerUIColor.Gray:
-                    enumTypeStr = "Gry ";
+                    colorCharID = "Gry ";
                     break;
             }
 
             // The character IDs are four characters long and padded with spaces, so "Rd  " must
             // keep its two trailing spaces.
-            int enumValue2 = m_app.CharIDToTypeID(enumTypeStr);
-            uiColorDescriptor.PutEnumerated(colorKeyID, colorKeyID, enumValue2);
-            descriptor.PutObject(typeID, classID2, uiColorDescriptor);
+            int colorValueID = m_app.CharIDToTypeID(colorCharID);
+            uiColorDescriptor.PutEnumerated(colorKeyID, colorKeyID, colorValueID);
+            descriptor.PutObject(toKeyID, layerClassID, uiColorDescriptor);
             m_app.ExecuteAction(classID, descriptor, DialogModes.DisplayNoDialogs);
 
         }
@@ -392,17 +386,15 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                 int classID = m_app.CharIDToTypeID("Mk  ");
                 ActionDescriptor descriptor = new ActionDescriptor();
                 int keyID = m_app.CharIDToTypeID("Nw  ");
-                int typeID = m_app.CharIDToTypeID("Chnl");
-                descriptor.PutClass(keyID, typeID);
-                int keyID2 = m_app.CharIDToTypeID("At  ");
+                int channelID = m_app.CharIDToTypeID("Chnl");
+                descriptor.PutClass(keyID, channelID);
+                int atKeyID = m_app.CharIDToTypeID("At  ");
                 ActionReference reference = new ActionReference();
-                int keyID3 = m_app.CharIDToTypeID("Chnl");
-                int keyID4 = m_app.CharIDToTypeID("Chnl");
-                int keyID5 = m_app.CharIDToTypeID("Msk ");
-                reference.PutEnumerated(keyID3, keyID4, keyID5);
-                descriptor.PutReference(keyID2, reference);
-                int keyID6 = m_app.CharIDToTypeID("Usng");
-                int keyID7 = m_app.CharIDToTypeID("UsrM");
+                int maskID = m_app.CharIDToTypeID("Msk ");
+                reference.PutEnumerated(channelID, channelID, maskID);
+                descriptor.PutReference(atKeyID, reference);
+                int usingKeyID = m_app.CharIDToTypeID("Usng");
+                int userMaskID = m_app.CharIDToTypeID("UsrM");
                 // "HdAl" is the default, so a LayerMaskType value not matched below creates a
                 // hide-all mask.
                 string enumStr = "HdAl";
@@ -425,8 +417,8 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                 }
 
 
-                int keyID8 = m_app.CharIDToTypeID(enumStr);
-                descriptor.PutEnumerated(keyID6, keyID7, keyID8);
+                int maskTypeID = m_app.CharIDToTypeID(enumStr);
+                descriptor.PutEnumerated(usingKeyID, userMaskID, maskTypeID);
                 m_app.ExecuteAction(classID, descriptor, DialogModes.DisplayNoDialogs);
             }
         }
@@ -440,13 +432,12 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
             {
                 int classID = m_app.CharIDToTypeID("slct");
                 ActionDescriptor descriptor = new ActionDescriptor();
-                int descriptorid = m_app.CharIDToTypeID("null");
+                int keyID = m_app.CharIDToTypeID("null");
                 ActionReference reference = new ActionReference();
-                int layerId = m_app.CharIDToTypeID("Chnl");
-                int ordnId = m_app.CharIDToTypeID("Chnl");
-                int trgId = m_app.CharIDToTypeID("Msk ");
-                reference.PutEnumerated(layerId, ordnId, trgId);
-                descriptor.PutReference(descriptorid, reference);
+                int channelID = m_app.CharIDToTypeID("Chnl");
+                int maskID = m_app.CharIDToTypeID("Msk ");
+                reference.PutEnumerated(channelID, channelID, maskID);
+                descriptor.PutReference(keyID, reference);
                 int mkvsId = m_app.CharIDToTypeID("MkVs");
                 descriptor.PutBoolean(mkvsId, false);
                 m_app.ExecuteAction(classID, descriptor, DialogModes.DisplayNoDialogs);
@@ -486,17 +477,16 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                 ActionDescriptor descriptor = new ActionDescriptor();
                 int keyID = m_app.CharIDToTypeID("null");
                 ActionReference reference = new ActionReference();
-                int typeID = m_app.CharIDToTypeID("Chnl");
-                int enumValue = m_app.CharIDToTypeID("fsel");
-                reference.PutProperty(typeID, enumValue);
+                int channelID = m_app.CharIDToTypeID("Chnl");
+                int selectionID = m_app.CharIDToTypeID("fsel");
+                reference.PutProperty(channelID, selectionID);
                 descriptor.PutReference(keyID, reference);
-                int keyID2 = m_app.CharIDToTypeID("T   ");
-                ActionReference reference2 = new ActionReference();
-                int typeID2 = m_app.CharIDToTypeID("Chnl");
+                int toKeyID = m_app.CharIDToTypeID("T   ");
+                ActionReference targetReference = new ActionReference();
                 int enumType = m_app.CharIDToTypeID("Ordn");
-                int enumValue2 = m_app.CharIDToTypeID("Trgt");
-                reference2.PutEnumerated(typeID2, enumType, enumValue2);
-                descriptor.PutReference(keyID2, reference2);
+                int enumValue = m_app.CharIDToTypeID("Trgt");
+                targetReference.PutEnumerated(channelID, enumType, enumValue);
+                descriptor.PutReference(toKeyID, targetReference);
                 m_app.ExecuteAction(classID, descriptor, DialogModes.DisplayNoDialogs);
             }
         }
@@ -518,10 +508,10 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                 ActionList adjustments = layerDescriptor.GetList(m_app.StringIDToTypeID("adjustment"));
                 // The colour is read from the first adjustment entry. Its first three keys are
                 // taken as red, green and blue in that order.
-                ActionDescriptor desc = adjustments.GetObjectValue(0).GetObjectValue(m_app.StringIDToTypeID("color"));
-                double redValue = desc.GetUnitDoubleValue(desc.GetKey(0));
-                double greenValue = desc.GetUnitDoubleValue(desc.GetKey(1));
-                double blueValue = desc.GetUnitDoubleValue(desc.GetKey(2));
+                ActionDescriptor colorDescriptor = adjustments.GetObjectValue(0).GetObjectValue(m_app.StringIDToTypeID("color"));
+                double redValue = colorDescriptor.GetUnitDoubleValue(colorDescriptor.GetKey(0));
+                double greenValue = colorDescriptor.GetUnitDoubleValue(colorDescriptor.GetKey(1));
+                double blueValue = colorDescriptor.GetUnitDoubleValue(colorDescriptor.GetKey(2));
                 SolidColor color = new SolidColor();
                 color.RGB.Red = redValue;
                 color.RGB.Green = greenValue;
@@ -549,13 +539,13 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                 ActionDescriptor descriptor = new ActionDescriptor();
                 int keyID = m_app.CharIDToTypeID("null");
                 ActionReference reference = new ActionReference();
-                int typeID = m_app.StringIDToTypeID("contentLayer");
+                int contentLayerID = m_app.StringIDToTypeID("contentLayer");
                 int enumType = m_app.CharIDToTypeID("Ordn");
                 int enumValue = m_app.CharIDToTypeID("Trgt");
-                reference.PutEnumerated(typeID, enumType, enumValue);
+                reference.PutEnumerated(contentLayerID, enumType, enumValue);
                 descriptor.PutReference(keyID, reference);
-                int keyID2 = m_app.CharIDToTypeID("T   ");
-                ActionDescriptor descriptor2 = new ActionDescriptor();
+                int toKeyID = m_app.CharIDToTypeID("T   ");
+                ActionDescriptor contentLayerDescriptor = new ActionDescriptor();
                 int clrKeyID = m_app.CharIDToTypeID("Clr ");
                 ActionDescriptor colorDesc = new ActionDescriptor();
                 int rdId = m_app.CharIDToTypeID("Rd  ");
@@ -565,9 +555,9 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                 int blId = m_app.CharIDToTypeID("Bl  ");
                 colorDesc.PutDouble(blId, b);
                 int rgbcId = m_app.CharIDToTypeID("RGBC");
-                descriptor2.PutObject(clrKeyID, rgbcId, colorDesc);
-                int keyID3 = m_app.StringIDToTypeID("solidColorLayer");
-                descriptor.PutObject(keyID2, keyID3, descriptor2);
+                contentLayerDescriptor.PutObject(clrKeyID, rgbcId, colorDesc);
+                int solidColorID = m_app.StringIDToTypeID("solidColorLayer");
+                descriptor.PutObject(toKeyID, solidColorID, contentLayerDescriptor);
                 m_app.ExecuteAction(classID, descriptor, DialogModes.DisplayNoDialogs);
             }
         }
@@ -606,28 +596,28 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                     //e.g. RrGgBb
                     if (c.Name.ToLower().Contains("red"))
                     {
-                        if (red == true)
+                        if (red)
                         {
                             activeChannels.Add(c.ComObject);
                         }
                     }
                     if (c.Name.ToLower().Contains("green"))
                     {
-                        if (green == true)
+                        if (green)
                         {
                             activeChannels.Add(c.ComObject);
                         }
                     }
                     if (c.Name.ToLower().Contains("blue"))
                     {
-                        if (blue == true)
+                        if (blue)
                         {
                             activeChannels.Add(c.ComObject);
                         }
                     }
                     if (c.Name.ToLower().Contains("alpha"))
                     {
-                        if (alpha == true)
+                        if (alpha)
                         {
                             activeChannels.Add(c.ComObject);
                         }
@@ -681,28 +671,28 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
             {
                 // The foreground colour is saved here and set to white for the colour-range
                 // action, then put back afterwards.
-                SolidColor fColor = m_app.ForegroundColor;
-                SolidColor newFColor = new SolidColor();
-                newFColor.RGB.Red = 255;
-                newFColor.RGB.Green = 255;
-                newFColor.RGB.Blue = 255;
-                m_app.ForegroundColor = newFColor;
+                SolidColor foregroundColor = m_app.ForegroundColor;
+                SolidColor white = new SolidColor();
+                white.RGB.Red = 255;
+                white.RGB.Green = 255;
+                white.RGB.Blue = 255;
+                m_app.ForegroundColor = white;
 
-                ActionDescriptor df = new ActionDescriptor();
-                df.PutInteger(m_app.CharIDToTypeID("Fzns"), fuzziness);
-                ActionDescriptor cc = new ActionDescriptor();
-                cc.PutDouble(m_app.CharIDToTypeID("Rd  "), color.RGB.Red);
-                cc.PutDouble(m_app.CharIDToTypeID("Grn "), color.RGB.Green);
-                cc.PutDouble(m_app.CharIDToTypeID("Bl  "), color.RGB.Blue);
+                ActionDescriptor colorRangeDescriptor = new ActionDescriptor();
+                colorRangeDescriptor.PutInteger(m_app.CharIDToTypeID("Fzns"), fuzziness);
+                ActionDescriptor colorDescriptor = new ActionDescriptor();
+                colorDescriptor.PutDouble(m_app.CharIDToTypeID("Rd  "), color.RGB.Red);
+                colorDescriptor.PutDouble(m_app.CharIDToTypeID("Grn "), color.RGB.Green);
+                colorDescriptor.PutDouble(m_app.CharIDToTypeID("Bl  "), color.RGB.Blue);
                 // The minimum and maximum are the same colour, so the selection is that exact
                 // colour widened only by the fuzziness.
-                df.PutObject(m_app.CharIDToTypeID("Mnm "), m_app.CharIDToTypeID("RGBC"), cc);
-                df.PutObject(m_app.CharIDToTypeID("Mxm "), m_app.CharIDToTypeID("RGBC"), cc);
-                df.PutInteger(m_app.StringIDToTypeID("colorModel"), 0);
-                m_app.ExecuteAction(m_app.CharIDToTypeID("ClrR"), df, DialogModes.DisplayNoDialogs);
+                colorRangeDescriptor.PutObject(m_app.CharIDToTypeID("Mnm "), m_app.CharIDToTypeID("RGBC"), colorDescriptor);
+                colorRangeDescriptor.PutObject(m_app.CharIDToTypeID("Mxm "), m_app.CharIDToTypeID("RGBC"), colorDescriptor);
+                colorRangeDescriptor.PutInteger(m_app.StringIDToTypeID("colorModel"), 0);
+                m_app.ExecuteAction(m_app.CharIDToTypeID("ClrR"), colorRangeDescriptor, DialogModes.DisplayNoDialogs);
                 // If ExecuteAction throws, this line is never reached and the foreground colour
                 // stays white.
-                m_app.ForegroundColor = fColor;
+                m_app.ForegroundColor = foregroundColor;
             }
         }
 
@@ -756,12 +746,11 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                     string pathToLayerGroup = "";
                     for (int i = 1; i < items.Length; i++)
                     {
-                        string arrayItem = items[i];
-                        pathToLayerGroup = pathToLayerGroup + arrayItem + "/";
+                        pathToLayerGroup = pathToLayerGroup + items[i] + "/";
                     }
-                    string parentLayerGroupName = pathToLayerGroup.TrimEnd('/');
+                    string remainingPath = pathToLayerGroup.TrimEnd('/');
                     // The deeper segments hide their sibling groups at each level in the same way.
-                    SetLayerVisibilityByPath(doc, parentLayerGroupName, layerName, visibility, foundLayerSet);
+                    SetLayerVisibilityByPath(doc, remainingPath, layerName, visibility, foundLayerSet);
                 }
             }
         }
@@ -806,11 +795,10 @@ namespace LORVIVIO.Interop.Adobe.Photoshop
                     string pathToLayerGroup = "";
                     for (int i = 1; i < items.Length; i++)
                     {
-                        string arrayItem = items[i];
-                        pathToLayerGroup = pathToLayerGroup + arrayItem + "/";
+                        pathToLayerGroup = pathToLayerGroup + items[i] + "/";
                     }
-                    string parentLayerGroupName = pathToLayerGroup.TrimEnd('/');
-                    SetLayerGroupVisibilityByPath(doc, parentLayerGroupName, visibility, foundLayerSet);
+                    string remainingPath = pathToLayerGroup.TrimEnd('/');
+                    SetLayerGroupVisibilityByPath(doc, remainingPath, visibility, foundLayerSet);
                 }
             }
         }
