@@ -142,10 +142,9 @@ namespace LORVIVIO.Pipeline.PBR
         }
 
         // returns the interval value in milliseconds (used by the auto backup thread that uses the thread.sleep() method)
-        public int IntervalInMinutes
+        public int IntervalInMilliseconds
         {
-            // Despite the name, this returns milliseconds: the default 5 minutes gives 5 * 60000 =
-            // 300000.
+            // The default 5 minutes gives 5 * 60000 = 300000.
             get { return _interval * 60000; }
         }
         #endregion

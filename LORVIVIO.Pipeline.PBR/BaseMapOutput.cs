@@ -84,12 +84,12 @@ namespace LORVIVIO.Pipeline.PBR
             compression.Add(DDSCompression.DXT5);
 
             // no normal map flag here.  we dont need it since we're turning off all postops
-            string retVal = DDS.Compress(intermediateTga, opts, compression);
+            string compressedFilename = DDS.Compress(intermediateTga, opts, compression);
 
             // The TGA is removed only after compression finishes; if Compress throws, the file
             // stays behind.
             System.IO.File.Delete(intermediateTga);
-            return retVal;
+            return compressedFilename;
         }
 
         /// <summary>

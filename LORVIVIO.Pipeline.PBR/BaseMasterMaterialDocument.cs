@@ -251,7 +251,7 @@ namespace LORVIVIO.Pipeline.PBR
                         // and Move in Photoshop act on the active layer and change it.
                         var currentLayer = _doc.ActiveLayer;
                         var materialSet = Photoshop.Helpers.FindLayerGroupByPath(_doc, _layerGroup.Material);
-                        var newGroupSet = Photoshop.Helpers.FindLayerGroupByPath(_doc, newMaterialSetPath, false, null) as LayerSet;
+                        var newGroupSet = Photoshop.Helpers.FindLayerGroupByPath(_doc, newMaterialSetPath, false, null);
                         if (newGroupSet == null)
                         {
                             if (materialSet == null)
@@ -272,9 +272,8 @@ namespace LORVIVIO.Pipeline.PBR
                         _doc.ActiveLayer = currentLayer;
                     }
 
-                    string message = "The material surface \"{0}\\{1}\" was migrated to \"{2}\\{3}\".";
-                    string msg = string.Format(message, oldGroupName, oldSurfaceName, newGroupName, newSurfaceName);
-                    MessageBox.Show(msg, "Photoshop PBR", MessageBoxButtons.OK);
+                    string message = string.Format("The material surface \"{0}\\{1}\" was migrated to \"{2}\\{3}\".", oldGroupName, oldSurfaceName, newGroupName, newSurfaceName);
+                    MessageBox.Show(message, "Photoshop PBR", MessageBoxButtons.OK);
                     return true;
                 }
             }
@@ -300,11 +299,11 @@ namespace LORVIVIO.Pipeline.PBR
 
                 if (materialLayerSet != null)
                 {
-                    foreach (ArtLayer x in materialLayerSet.ArtLayers)
+                    foreach (ArtLayer exportLayer in materialLayerSet.ArtLayers)
                     {
-                        if (x.Name.StartsWith("DO NOT"))
+                        if (exportLayer.Name.StartsWith("DO NOT"))
                         {
-                            x.Move(tempSet, ElementPlacement.PlaceInside);
+                            exportLayer.Move(tempSet, ElementPlacement.PlaceInside);
                         }
                     }
 
@@ -326,10 +325,10 @@ namespace LORVIVIO.Pipeline.PBR
                             {
                                 
                                 Document.ActiveLayer = materialLayerSet;
-                                LayerSet ls = materialLayerSet.LayerSets.Add();
-                                ls.Name = surface.FullName;
+                                LayerSet surfaceSet = materialLayerSet.LayerSets.Add();
+                                surfaceSet.Name = surface.FullName;
 
-                                SetLayerUIColor(ls);
+                                SetLayerUIColor(surfaceSet);
 
                                 // The new fill keeps the old layer's albedo color. The mask that
                                 // comes with the new fill is deleted, and the old layer's mask is
@@ -337,9 +336,9 @@ namespace LORVIVIO.Pipeline.PBR
                                 // masking moves up from the layer to the group.
                                 SolidColor albedoColor = Photoshop.Helpers.GetFillLayerColor(layer);
 
-                                Document.ActiveLayer = ls;
-                                ArtLayer mask = Photoshop.Helpers.CreateFillLayer(Document, albedoColor.RGB.Red, albedoColor.RGB.Green, albedoColor.RGB.Blue, false);
-                                mask.Name = surface.FullName;
+                                Document.ActiveLayer = surfaceSet;
+                                ArtLayer fillLayer = Photoshop.Helpers.CreateFillLayer(Document, albedoColor.RGB.Red, albedoColor.RGB.Green, albedoColor.RGB.Blue, false);
+                                fillLayer.Name = surface.FullName;
 
                                 Photoshop.Helpers.SelectLayerMask();
                                 Photoshop.Helpers.DeleteLayerMask();
@@ -348,11 +347,11 @@ namespace LORVIVIO.Pipeline.PBR
                                 Photoshop.Helpers.SelectLayerMask();
                                 Photoshop.Helpers.CreateSelectionFromLayerMask();
 
-                                Document.ActiveLayer = ls;
+                                Document.ActiveLayer = surfaceSet;
                                 Photoshop.Helpers.CreateLayerMask(LayerMaskType.RevealSelection);
 
-                                Document.ActiveLayer = ls;
-                                LayerSet roughnessModifierLayerSet = ls.LayerSets.Add();
+                                Document.ActiveLayer = surfaceSet;
+                                LayerSet roughnessModifierLayerSet = surfaceSet.LayerSets.Add();
                                 roughnessModifierLayerSet.BlendMode = BlendMode.NormalBlend;
                                 roughnessModifierLayerSet.Name = "Modifier";
 
@@ -410,16 +409,16 @@ namespace LORVIVIO.Pipeline.PBR
                 XmlNodeList nodes = xmlDocument.GetElementsByTagName("MaterialMaterialDocumentVersion");
                 foreach (XmlNode node in nodes)
                 {
-                    var ver = node.Attributes.GetNamedItem("Version");
-                    if (ver != null)
+                    var versionAttribute = node.Attributes.GetNamedItem("Version");
+                    if (versionAttribute != null)
                     {
                         // The version attribute is read as an int and compared with the double
                         // _version, so 3 > 2.0 counts as newer. Two nodes with the same Version
                         // make Dictionary.Add throw.
-                        int v = Convert.ToInt32(ver.Value);
-                        if (v > _version)
+                        int versionNumber = Convert.ToInt32(versionAttribute.Value);
+                        if (versionNumber > _version)
                         {
-                            versions.Add(v, node);
+                            versions.Add(versionNumber, node);
                         }
                     }
                 }
@@ -510,19 +509,19 @@ namespace LORVIVIO.Pipeline.PBR
                 // written.
                 bool resized = (ExportWidth != _doc.Width || ExportHeight != _doc.Height);
 
-                string opacityMap = null;
-                foreach (IMapOutput x in _outputs.Values)
+                string alphaMapFilename = null;
+                foreach (IMapOutput output in _outputs.Values)
                 {
-                    string exportedFilename = x.Export(_doc, options);
+                    string exportedFilename = output.Export(_doc, options);
 
                     if (exportedFilename != null)
                     {
                         exportedFilenames.Add(exportedFilename);
                         // The alpha file name is remembered for the albedo live-update. It is only
                         // attached when Alpha comes before Albedo in _outputs' enumeration order.
-                        if (x.Name == TextureNamingConvention.Alpha.Name)
+                        if (output.Name == TextureNamingConvention.Alpha.Name)
                         {
-                            opacityMap = exportedFilename;
+                            alphaMapFilename = exportedFilename;
                         }
 
                         if (resized || options.LiveUpdate)
@@ -540,12 +539,12 @@ namespace LORVIVIO.Pipeline.PBR
 
                             if (options.LiveUpdate)
                             {
-                                if (x.Name == TextureNamingConvention.Albedo.Name && opacityMap != null)
+                                if (output.Name == TextureNamingConvention.Albedo.Name && alphaMapFilename != null)
                                 {
-                                    x.AlphaMapFilename = opacityMap;
+                                    output.AlphaMapFilename = alphaMapFilename;
                                 }
 
-                                x.ExportLiveUpdateMap(document, options);
+                                output.ExportLiveUpdateMap(document, options);
                             }
 
                             document.Close(LORVIVIO.Interop.Adobe.Photoshop.SaveOptions.DoNotSaveChanges);
@@ -576,7 +575,6 @@ namespace LORVIVIO.Pipeline.PBR
         public virtual List<Surface> GetSurfaces()
         {
             Dictionary<string, Surface> surfaces = new Dictionary<string, Surface>();
-            LORVIVIO.Interop.Adobe.Photoshop.Helpers helpers = new Helpers(Photoshop.Application);
             if (_layerGroup != null)
             {
                 LayerSet materialSet = GetMaterialLayerSet();
@@ -590,15 +588,15 @@ namespace LORVIVIO.Pipeline.PBR
                             surface.RootLayer = materialLayerSet;
                             // The first art layer is taken as the surface's fill. This throws if
                             // the set has no art layers.
-                            surface.Layer = materialLayerSet.ArtLayers[0] as ArtLayer;
+                            surface.Layer = materialLayerSet.ArtLayers[0];
 
                             if(materialLayerSet.LayerSets.Count == 0)
                             {
-                                LayerSet ls = materialLayerSet.LayerSets.Add();
-                                ls.Name = "Modifier";
+                                LayerSet modifierSet = materialLayerSet.LayerSets.Add();
+                                modifierSet.Name = "Modifier";
                             }
 
-                            surface.RoughnessModifierLayer = materialLayerSet.LayerSets[0] as LayerSet;
+                            surface.RoughnessModifierLayer = materialLayerSet.LayerSets[0];
                             surfaces[surface.FullName] = surface;
                         }
                     }
@@ -660,8 +658,8 @@ namespace LORVIVIO.Pipeline.PBR
                 surfaceSet.Name = surface.FullName;
                 SetLayerUIColor(surfaceSet);
                 helpers.CreateLayerMask(maskType);
-                ArtLayer mask = helpers.CreateFillLayer(Document, surface.MaskColor.R, surface.MaskColor.G, surface.MaskColor.B, false);     
-                mask.Name = surface.FullName;
+                ArtLayer fillLayer = helpers.CreateFillLayer(Document, surface.MaskColor.R, surface.MaskColor.G, surface.MaskColor.B, false);     
+                fillLayer.Name = surface.FullName;
 
                 // The mask that comes with the new fill is deleted, so only the group mask limits
                 // the surface.
@@ -674,12 +672,12 @@ namespace LORVIVIO.Pipeline.PBR
                 if (surface.IsMetal && (surface.AlbedoColor.R != 0 || surface.AlbedoColor.G != 0 || surface.AlbedoColor.B != 0))
                 {
                     helpers.CreateSelectionFromLayerMask();
-                    LayerSet albedoSet = helpers.FindLayerGroupByPath(Document, LayerGroup.Albedo, false, null) as LayerSet;
+                    LayerSet albedoSet = helpers.FindLayerGroupByPath(Document, LayerGroup.Albedo, false, null);
                     if (albedoSet != null)
                     {
                         Document.ActiveLayer = albedoSet;
-                        mask = helpers.CreateFillLayer(Document, surface.AlbedoColor.R, surface.AlbedoColor.G, surface.AlbedoColor.B, false);
-                        mask.Name = surface.FullName + " Metal Albedo";
+                        fillLayer = helpers.CreateFillLayer(Document, surface.AlbedoColor.R, surface.AlbedoColor.G, surface.AlbedoColor.B, false);
+                        fillLayer.Name = surface.FullName + " Metal Albedo";
                     }
                 }
             }
@@ -704,7 +702,7 @@ namespace LORVIVIO.Pipeline.PBR
         public virtual LayerSet GetMaterialLayerSet()
         {
             LORVIVIO.Interop.Adobe.Photoshop.Helpers helpers = new Helpers(Photoshop.Application);
-            return helpers.FindLayerGroupByPath(Document, LayerGroup.Material) as LayerSet;
+            return helpers.FindLayerGroupByPath(Document, LayerGroup.Material);
         }
 
         /// <summary>
@@ -714,14 +712,14 @@ namespace LORVIVIO.Pipeline.PBR
         public virtual LayerSet GetSurfaceLayerSet(Surface surface)
         {
             LORVIVIO.Interop.Adobe.Photoshop.Helpers helpers = new Helpers(Photoshop.Application);
-            return (helpers.FindLayerGroupByPath(Document, string.Format("{0}/{1}", LayerGroup.Material, surface.FullName), false)) as LayerSet;
+            return helpers.FindLayerGroupByPath(Document, string.Format("{0}/{1}", LayerGroup.Material, surface.FullName), false);
         }
 
         public virtual LayerSet GetSurfaceModifierLayerSet(Surface surface)
         {
             LORVIVIO.Interop.Adobe.Photoshop.Helpers helpers = new Helpers(Photoshop.Application);
 
-            return (helpers.FindLayerGroupByPath(Document, string.Format("{0}/{1}/Modifier", LayerGroup.Material, surface.FullName), false)) as LayerSet;
+            return helpers.FindLayerGroupByPath(Document, string.Format("{0}/{1}/Modifier", LayerGroup.Material, surface.FullName), false);
         }
 
         /// <summary>

@@ -65,7 +65,7 @@ namespace LORVIVIO.Pipeline.PBR
         private String m_layerName;
         private int m_value;
         private int m_id;
-        private BitmapImage m_image;
+        private BitmapImage m_thumbnail;
 
         public DetailMap(String name, int value, int id)
         {
@@ -113,7 +113,7 @@ namespace LORVIVIO.Pipeline.PBR
         {
             get
             {
-                return m_image;
+                return m_thumbnail;
             }
         }
 
@@ -135,7 +135,7 @@ namespace LORVIVIO.Pipeline.PBR
             bitmapImage.StreamSource = ms;
             bitmapImage.EndInit();
 
-            m_image = bitmapImage;
+            m_thumbnail = bitmapImage;
         }
     } // DetailMap
 
@@ -202,11 +202,11 @@ namespace LORVIVIO.Pipeline.PBR
                 // Name and Thumbnail are required; a missing attribute throws a
                 // NullReferenceException here.
                 String groupName = node.Attributes["Name"].Value;
-                String thumbnail = node.Attributes["Thumbnail"].Value;
+                String thumbnailFilename = node.Attributes["Thumbnail"].Value;
                                
                 DetailMapGroup group = new DetailMapGroup(groupName);
                 // The thumbnail is a strip of detail-map tiles laid side by side, one per ID.
-                Bitmap thumbnailImage = new Bitmap(String.Format(@"{0}\techart\standalone\PhotoshopPBR\detailMaps\{1}", m_config.ToolsRoot, thumbnail));
+                Bitmap thumbnailImage = new Bitmap(String.Format(@"{0}\techart\standalone\PhotoshopPBR\detailMaps\{1}", m_config.ToolsRoot, thumbnailFilename));
 
                 foreach (XmlNode detailMapNode in node.SelectNodes("DetailMap"))
                 {

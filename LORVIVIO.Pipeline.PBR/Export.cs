@@ -58,8 +58,7 @@ namespace LORVIVIO.Pipeline.PBR
             {
                 try
                 {
-                    string path = doc.FullName.ToLower();
-                    return path.EndsWith(".psd");
+                    return doc.FullName.ToLower().EndsWith(".psd");
                 }
                 catch
                 {
@@ -122,11 +121,11 @@ namespace LORVIVIO.Pipeline.PBR
             {
                 // Button path sent to the running game to make it reload all textures. Nothing is
                 // sent when the game is not connected.
-                string xmlString = "_LiveEdit_/Shader Edit/reload all textures";
+                string reloadTexturesButtonPath = "_LiveEdit_/Shader Edit/reload all textures";
                 RemoteConnection connection = new RemoteConnection();
                 if (connection.IsConnected())
                 {
-                    connection.PressButton(xmlString);
+                    connection.PressButton(reloadTexturesButtonPath);
                 }
             }
 
@@ -254,8 +253,6 @@ namespace LORVIVIO.Pipeline.PBR
 
                         Photoshop.Helpers.SetLayerGroupVisibilityByPath(doc, layerGroupPath, true);
 
-                        string docDir = System.IO.Path.GetFileNameWithoutExtension(options.FullName);
-
                         tifLocation = String.Format("{0}\\{1}.tif", options.Path, outputFilename);
                         // Files under the temp directory are not in source control, so they are
                         // saved without a checkout.
@@ -270,8 +267,7 @@ namespace LORVIVIO.Pipeline.PBR
                         {
                             // Files outside the temp directory need a successful checkout first.
                             // On failure the file is not written, but its path is still returned.
-                            bool CheckedOutSuccess = Photoshop.CheckoutFile(tifLocation, false);
-                            if (CheckedOutSuccess)
+                            if (Photoshop.CheckoutFile(tifLocation, false))
                             {
                                 TiffSaveOptions saveOptions = new TiffSaveOptions();
                                 saveOptions.AlphaChannels = true;
@@ -301,11 +297,11 @@ namespace LORVIVIO.Pipeline.PBR
             {
                 doc.DisplayDetailMapIntensity();
 
-                LayerSet detailMapIntensity_LayerSet = Photoshop.Helpers.FindLayerGroupByPath(doc.Document, doc.LayerGroup.DetailMapsIntensity);
+                LayerSet detailMapIntensityLayerSet = Photoshop.Helpers.FindLayerGroupByPath(doc.Document, doc.LayerGroup.DetailMapsIntensity);
                 // An empty group gets a black fill so the saved map is black and not transparent.
-                if (detailMapIntensity_LayerSet != null && detailMapIntensity_LayerSet.ArtLayers.Count == 0)
+                if (detailMapIntensityLayerSet != null && detailMapIntensityLayerSet.ArtLayers.Count == 0)
                 {
-                    doc.Document.ActiveLayer = detailMapIntensity_LayerSet;
+                    doc.Document.ActiveLayer = detailMapIntensityLayerSet;
                     ArtLayer solidColorLayer = Photoshop.Helpers.CreateFillLayer(doc.Document, 0, 0, 0);
                     solidColorLayer.Name = "Detail Map Intensity BG";
                 }
@@ -325,10 +321,10 @@ namespace LORVIVIO.Pipeline.PBR
             {
                 doc.DisplayDetailMapIDs();
 
-                LayerSet detailMapID_LayerSet = Photoshop.Helpers.FindLayerGroupByPath(doc.Document, doc.LayerGroup.DetailMapsID);
-                if (detailMapID_LayerSet != null && detailMapID_LayerSet.ArtLayers.Count == 0)
+                LayerSet detailMapIDLayerSet = Photoshop.Helpers.FindLayerGroupByPath(doc.Document, doc.LayerGroup.DetailMapsID);
+                if (detailMapIDLayerSet != null && detailMapIDLayerSet.ArtLayers.Count == 0)
                 {
-                    doc.Document.ActiveLayer = detailMapID_LayerSet;
+                    doc.Document.ActiveLayer = detailMapIDLayerSet;
                     ArtLayer solidColorLayer = Photoshop.Helpers.CreateFillLayer(doc.Document, 0, 0, 0);
                     solidColorLayer.Name = "Detail Map ID BG";
                 }
@@ -476,8 +472,7 @@ namespace LORVIVIO.Pipeline.PBR
                 {
                     // Export just the albedo map without an alpha channel
                     string exportFilenameAlbedo = TextureNamingConvention.Albedo.Transform(options.Name);
-                    string exportedAlbedo = ExportLayerGroup(doc.Document, options, doc.LayerGroup.Albedo, exportFilenameAlbedo);
-                    return exportedAlbedo;
+                    return ExportLayerGroup(doc.Document, options, doc.LayerGroup.Albedo, exportFilenameAlbedo);
                 }
             }
             return null;
@@ -512,9 +507,7 @@ namespace LORVIVIO.Pipeline.PBR
                     }
                 }
                 string exportFilenameNormal = TextureNamingConvention.Normal.Transform(options.Name);
-                string exportedNormal = ExportLayerGroup(doc.Document, options, doc.LayerGroup.Normal, exportFilenameNormal);
-
-                return exportedNormal;
+                return ExportLayerGroup(doc.Document, options, doc.LayerGroup.Normal, exportFilenameNormal);
             }
             return null;
         }
@@ -524,9 +517,7 @@ namespace LORVIVIO.Pipeline.PBR
             if (Photoshop.Application.IsConnected())
             {
                 string exportFilenameEmissive = TextureNamingConvention.Emissive.Transform(options.Name);
-                string exportedEmissive = ExportLayerGroup(doc.Document, options, doc.LayerGroup.Emissive, exportFilenameEmissive);
-
-                return exportedEmissive;
+                return ExportLayerGroup(doc.Document, options, doc.LayerGroup.Emissive, exportFilenameEmissive);
             }
             return null;
         }
@@ -536,9 +527,7 @@ namespace LORVIVIO.Pipeline.PBR
             if (Photoshop.Application.IsConnected())
             {
                 string exportFilenameAlpha = TextureNamingConvention.Alpha.Transform(options.Name);
-                string exportedAlpha = ExportLayerGroup(doc.Document, options, doc.LayerGroup.Alpha, exportFilenameAlpha);
-
-                return exportedAlpha;
+                return ExportLayerGroup(doc.Document, options, doc.LayerGroup.Alpha, exportFilenameAlpha);
             }
             return null;
         }
@@ -547,14 +536,14 @@ namespace LORVIVIO.Pipeline.PBR
         {
             if (Photoshop.Application.IsConnected())
             {
-                Helpers photoshop = new Helpers(Photoshop.Application);
-                LayerSet translucencyLayerSet = photoshop.FindLayerGroupByPath(doc.Document, doc.LayerGroup.Translucency);
+                Helpers helpers = new Helpers(Photoshop.Application);
+                LayerSet translucencyLayerSet = helpers.FindLayerGroupByPath(doc.Document, doc.LayerGroup.Translucency);
                 // Throws if the translucency group is missing, because the result is not checked
                 // for null.
                 if (translucencyLayerSet.ArtLayers.Count == 0)
                 {
                     doc.Document.ActiveLayer = translucencyLayerSet;
-                    ArtLayer solidColorLayer = photoshop.CreateFillLayer(doc.Document, 255, 255, 255);
+                    ArtLayer solidColorLayer = helpers.CreateFillLayer(doc.Document, 255, 255, 255);
                     solidColorLayer.Name = "Translucency BG";
                 }
 
@@ -569,13 +558,13 @@ namespace LORVIVIO.Pipeline.PBR
         {
             if (Photoshop.Application.IsConnected())
             {
-                Helpers photoshop = new Helpers(Photoshop.Application);
-                LayerSet heightLayerSet = photoshop.FindLayerGroupByPath(doc.Document, doc.LayerGroup.Height);
+                Helpers helpers = new Helpers(Photoshop.Application);
+                LayerSet heightLayerSet = helpers.FindLayerGroupByPath(doc.Document, doc.LayerGroup.Height);
                 if (heightLayerSet.ArtLayers.Count == 0)
                 {
                     doc.Document.ActiveLayer = heightLayerSet;
                     // An empty height group gets mid-grey (128), a neutral height.
-                    ArtLayer solidColorLayer = photoshop.CreateFillLayer(doc.Document, 128, 128, 128);
+                    ArtLayer solidColorLayer = helpers.CreateFillLayer(doc.Document, 128, 128, 128);
                     solidColorLayer.Name = "Height BG";
                 }
                 

@@ -15,13 +15,11 @@ namespace LORVIVIO.Pipeline.PBR
         {
             Bitmap bmp = new Bitmap(imageFilename.Replace('\\', '/'));
             long average_r = 0, average_g = 0, average_b = 0, count = 0;
-            // The loop names are swapped: y runs across the width, and GetPixel(y, x) is still
-            // given (x, y) in that order.
-            for (int y = 0; y < bmp.Width; y++)
+            for (int x = 0; x < bmp.Width; x++)
             {
-                for (int x = 0; x < bmp.Height; x++)
+                for (int y = 0; y < bmp.Height; y++)
                 {
-                    Color col = bmp.GetPixel(y, x);
+                    Color col = bmp.GetPixel(x, y);
                     average_r += col.R;
                     average_g += col.G;
                     average_b += col.B;

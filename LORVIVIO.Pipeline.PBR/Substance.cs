@@ -21,7 +21,7 @@ namespace LORVIVIO.Pipeline.PBR
         /// The four floats are passed to the graph as strings via ToString, so they take the
         /// current culture's decimal separator.
         /// </summary>
-        public static void CreateAlbedoMap(IMasterMaterialDocument doc, float lightEqualizer, float highlightsCancel, float shadowsCancel, float diff2Albedo)
+        public static void CreateAlbedoMap(IMasterMaterialDocument doc, float lightEqualizer, float highlightsCancel, float shadowsCancel, float diffuseToAlbedo)
         {
             // Without a live Photoshop connection or a document the method quietly does nothing.
             if (!Photoshop.Application.IsConnected())
@@ -68,7 +68,7 @@ namespace LORVIVIO.Pipeline.PBR
                 wrapper.SetInputParameter("Light_Equalizer", lightEqualizer.ToString());
                 wrapper.SetInputParameter("Highlights_Cancel", highlightsCancel.ToString());
                 wrapper.SetInputParameter("Shadows_Cancel", shadowsCancel.ToString());
-                wrapper.SetInputParameter("Diffuse_2_Albedo", diff2Albedo.ToString());
+                wrapper.SetInputParameter("Diffuse_2_Albedo", diffuseToAlbedo.ToString());
                 wrapper.SetOutputSize((int)doc.Document.Width, (int)doc.Document.Height);
                 // Render returns the list of files it wrote; anything other than exactly one file
                 // is treated as failure and leaves the document unchanged.

@@ -21,7 +21,7 @@ namespace LORVIVIO.Pipeline.PBR
         private static string _materialsRoot = _config.ToolsRoot + "\\techart\\etc\\config\\material";
         private static string _imagesRoot = _materialsRoot + "\\images";
         private static string _defaultImage = _imagesRoot + "\\default.png";
-        private static string _modfierPrefix = "[Modifier] ";
+        private static string _modifierPrefix = "[Modifier] ";
         /// <summary>
         /// Keyed by the raw maskRGB string, so "1,2,3" and "1, 2, 3" count as different colours.
         /// </summary>
@@ -31,7 +31,7 @@ namespace LORVIVIO.Pipeline.PBR
         #region Properties
         public static string ModifierPrefix
         {
-            get { return _modfierPrefix; }
+            get { return _modifierPrefix; }
         }
 
         public static string MaterialsRoot
@@ -196,8 +196,8 @@ namespace LORVIVIO.Pipeline.PBR
                 string[] names = fullName.Split('.');
 
                 // Surfaces named as "[Modifier] groupName.surfaceName" will be returned properly
-                if (names[0].StartsWith(_modfierPrefix))
-                    names[0] = names[0].Substring(_modfierPrefix.Length, names[0].Length - _modfierPrefix.Length);
+                if (names[0].StartsWith(_modifierPrefix))
+                    names[0] = names[0].Substring(_modifierPrefix.Length, names[0].Length - _modifierPrefix.Length);
 
                 return GetSurface(names[0], names[1]);
             }

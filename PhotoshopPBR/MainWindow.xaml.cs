@@ -176,7 +176,7 @@ namespace PhotoshopPBR
 
             // RestoreSettings ran before this timer existed and so skipped its timer block. The
             // stored interval and enabled state are therefore applied here.
-            _backupTimer = new System.Timers.Timer(Photoshop.Backup.IntervalInMinutes);
+            _backupTimer = new System.Timers.Timer(Photoshop.Backup.IntervalInMilliseconds);
             _backupTimer.Elapsed += AutoBackup;
             _backupTimer.Enabled = Photoshop.Backup.Enabled;
             // Backup timer
@@ -407,7 +407,7 @@ namespace PhotoshopPBR
             // restored.
             if(_backupTimer != null)
             {
-                _backupTimer.Interval = Photoshop.Backup.IntervalInMinutes;
+                _backupTimer.Interval = Photoshop.Backup.IntervalInMilliseconds;
                 _backupTimer.Enabled = Photoshop.Backup.Enabled;
             }
         }
@@ -1912,7 +1912,7 @@ namespace PhotoshopPBR
                 if (Int32.TryParse(backupIntervalCtrl.Text, out int interval))
                 {
                     Photoshop.Backup.Interval = interval;
-                    _backupTimer.Interval = Photoshop.Backup.IntervalInMinutes;
+                    _backupTimer.Interval = Photoshop.Backup.IntervalInMilliseconds;
                     StoreSettings();
                 }
             }

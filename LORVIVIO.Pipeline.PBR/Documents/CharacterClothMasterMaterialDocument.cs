@@ -56,12 +56,12 @@ namespace LORVIVIO.Pipeline.PBR.Documents
         /// </summary>
         public override void Setup(bool createLayerGroups)
         {
-            CharacterClothLayerGroup clcg = new CharacterClothLayerGroup();
+            CharacterClothLayerGroup cclg = new CharacterClothLayerGroup();
             // The layer group is assigned even when createLayerGroups is false, so the document
             // always holds one, and Create is only called on request.
-            this.LayerGroup = clcg;
+            this.LayerGroup = cclg;
             if (createLayerGroups)
-                clcg.Create(this);
+                cclg.Create(this);
         }
         #endregion // Setup
 

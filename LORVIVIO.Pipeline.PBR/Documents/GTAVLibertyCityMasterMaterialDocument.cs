@@ -56,12 +56,12 @@ namespace LORVIVIO.Pipeline.PBR.Documents
         /// </summary>
         public override void Setup(bool createLayerGroups)
         {
-            GTAVLiberyCityLayerGroup slg = new GTAVLiberyCityLayerGroup();
+            GTAVLibertyCityLayerGroup lclg = new GTAVLibertyCityLayerGroup();
             // Assigned whether or not createLayerGroups is set; Create is only called when groups
             // are requested.
-            this.LayerGroup = slg;
+            this.LayerGroup = lclg;
             if (createLayerGroups)
-                slg.Create(this);
+                lclg.Create(this);
         }
         #endregion // Setup
 

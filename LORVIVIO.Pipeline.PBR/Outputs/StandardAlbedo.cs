@@ -118,7 +118,7 @@ namespace LORVIVIO.Pipeline.PBR.Outputs
 
             // The temp file name comes from the map Name, so each live export overwrites the
             // previous preview of the same map.
-            string outputFilename = string.Format(@"{0}\{1}.tga", PBR.Export.TempExportDirectory, this.Name);
+            string intermediateTga = string.Format(@"{0}\{1}.tga", PBR.Export.TempExportDirectory, this.Name);
 
             // Set the bits to 8, because we need to compress as DXT5
             doc.BitsPerChannel = BitsPerChannelType.Document8Bits;
@@ -172,16 +172,16 @@ namespace LORVIVIO.Pipeline.PBR.Outputs
 
             // Save this as a tga and then back as a DDS with the necessary options
 
-            doc.SaveAs(outputFilename, targaSaveOptions, false, ExtensionType.LowerCase);
+            doc.SaveAs(intermediateTga, targaSaveOptions, false, ExtensionType.LowerCase);
             
             // One input option and one format are added, so the two lists line up one to one.
             compressInput.Add(DDSInputOption.Color);
             compressFormat.Add(DDSCompression.DXT5);
 
-            string compressedFilename = DDS.Compress(outputFilename, compressInput, compressFormat);
+            string compressedFilename = DDS.Compress(intermediateTga, compressInput, compressFormat);
 
             // Only the temporary TGA is removed; the compressed file it produced is returned.
-            File.Delete(outputFilename);
+            File.Delete(intermediateTga);
             return compressedFilename;
         }
     }

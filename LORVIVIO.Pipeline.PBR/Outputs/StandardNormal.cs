@@ -54,13 +54,13 @@ namespace LORVIVIO.Pipeline.PBR.Outputs
             targaSaveOptions.Resolution = TargaBitsPerPixel.Targa32Bits;
             targaSaveOptions.AlphaChannels = true;
 
-            string outputFilename = string.Format(@"{0}\{1}.tga", PBR.Export.TempExportDirectory, this.Name);
+            string intermediateTga = string.Format(@"{0}\{1}.tga", PBR.Export.TempExportDirectory, this.Name);
 
-            // Set the bits to 8, because we need to compress as DXT5
+            // Set the bits to 8, because we need to compress it
             doc.BitsPerChannel = BitsPerChannelType.Document8Bits;            
             // The TGA is saved after the 8-bit change, so the compressor always reads 8 bits per
             // channel.
-            doc.SaveAs(outputFilename, targaSaveOptions, false, ExtensionType.LowerCase);
+            doc.SaveAs(intermediateTga, targaSaveOptions, false, ExtensionType.LowerCase);
 
             List<DDSInputOption> compressInput = new List<DDSInputOption>();
             List<DDSCompression> compressFormat = new List<DDSCompression>();
@@ -68,10 +68,10 @@ namespace LORVIVIO.Pipeline.PBR.Outputs
             // This two-channel format fits normal data; colour maps use DXT5 instead.
             compressFormat.Add(DDSCompression.ATI2_3Dc);
 
-            string compressedFilename = DDS.Compress(outputFilename, compressInput, compressFormat);
+            string compressedFilename = DDS.Compress(intermediateTga, compressInput, compressFormat);
 
             // Only the intermediate TGA is deleted; the DDS that is returned stays on disk.
-            File.Delete(outputFilename);
+            File.Delete(intermediateTga);
             return compressedFilename;
         }
     }

@@ -3,9 +3,9 @@ using LORVIVIO.Pipeline.PBR.Documents;
 
 namespace LORVIVIO.Pipeline.PBR.Documents
 {
-    public sealed class GTAVLiberyCityLayerGroup : BaseLayerGroup
+    public sealed class GTAVLibertyCityLayerGroup : BaseLayerGroup
     {
-        public GTAVLiberyCityLayerGroup()
+        public GTAVLibertyCityLayerGroup()
             :   base()
         {
 
