@@ -29,8 +29,7 @@ namespace PhotoshopPBR
         }
         protected override Window CreateMainWindow()
         {
-            Window mainWindow = new MainWindow();
-            return mainWindow;
+            return new MainWindow();
         }
         #endregion
     }

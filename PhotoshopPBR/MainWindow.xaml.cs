@@ -35,7 +35,7 @@ namespace PhotoshopPBR
         /// Name of the document the watcher last handled. Null means nothing has been seen yet. An
         /// empty string forces a refresh on the next valid document.
         /// </summary>
-        private String _lastActiveDoc;
+        private String _lastActiveDocName;
 
         private System.Timers.Timer _watchPhotoshopTimer;
         private System.Timers.Timer _backupTimer;
@@ -281,9 +281,9 @@ namespace PhotoshopPBR
                         {
                             // Only the presence of a Highlight attribute matters; its value is
                             // never read.
-                            System.Xml.XmlNode node = change.Attributes.GetNamedItem("Highlight");
+                            System.Xml.XmlNode highlightAttribute = change.Attributes.GetNamedItem("Highlight");
                             String text = change.InnerText;
-                            if (node != null)
+                            if (highlightAttribute != null)
                             {
                                 html += String.Format("<li style=\"color:red;font-family:calibri;\">{0}</li>\n", text);
                             }
@@ -432,8 +432,8 @@ namespace PhotoshopPBR
             String currentVersion = GetCurrentVersion();
             // When the value is absent, the default makes it equal to the current version, so only
             // the version-control check below can flag a release.
-            String currentVersionUsedInReg = (String)Microsoft.Win32.Registry.GetValue(_pbrRegistryKey, "LastVersionUsed", currentVersion);
-            if (currentVersionUsedInReg != currentVersion)
+            String lastVersionUsed = (String)Microsoft.Win32.Registry.GetValue(_pbrRegistryKey, "LastVersionUsed", currentVersion);
+            if (lastVersionUsed != currentVersion)
             {
                 // The new version is recorded at once, so the notes appear only on the first run
                 // of each version.
@@ -626,9 +626,8 @@ namespace PhotoshopPBR
 
                     surfacesToSort.Sort();
                     
-                    int rowCount = (int)(((float)surfacesToSort.Count / 2.0f) * 2.0f);
-                    int rowModulo = (rowCount % 2);
-                    if (rowModulo != 0)
+                    int rowCount = surfacesToSort.Count;
+                    if (rowCount % 2 != 0)
                     {
                         rowCount++;
                     }
@@ -639,8 +638,8 @@ namespace PhotoshopPBR
                         galleryLayoutGrid.RowDefinitions.Add(rowDef);
                     }
                     
-                    int colCount = 0;
-                    int rowCountEntries = 0;
+                    int column = 0;
+                    int row = 0;
 
                     // Each surface uses two grid rows, the button then its name, so a pair of
                     // surfaces fills rows r and r+1 across both columns.
@@ -668,24 +667,24 @@ namespace PhotoshopPBR
                             surfaceText.Text = surface.Name;
                             surfaceText.TextAlignment = TextAlignment.Center;
 
-                            Grid.SetRow(surfaceButton, rowCountEntries);
-                            Grid.SetColumn(surfaceButton, colCount);
+                            Grid.SetRow(surfaceButton, row);
+                            Grid.SetColumn(surfaceButton, column);
 
-                            Grid.SetRow(surfaceText, rowCountEntries + 1);
-                            Grid.SetColumn(surfaceText, colCount);
+                            Grid.SetRow(surfaceText, row + 1);
+                            Grid.SetColumn(surfaceText, column);
 
                             galleryLayoutGrid.Children.Add(surfaceButton);
                             galleryLayoutGrid.Children.Add(surfaceText);
 
-                            colCount++;
+                            column++;
                         }
 
                         // After the second column, it moves down by two rows to start the next
                         // pair. With five surfaces the last one sits alone in rows 4 and 5.
-                        if (colCount > 1)
+                        if (column > 1)
                         {
-                            colCount = 0;
-                            rowCountEntries = (rowCountEntries + 2);
+                            column = 0;
+                            row = (row + 2);
                         }
                     }
                 }
@@ -701,10 +700,9 @@ namespace PhotoshopPBR
         /// </summary>
         private String GetIconFolder()
         {
-            string tFilename = System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName;
-            string tDirectory = System.IO.Path.GetDirectoryName(tFilename);
-            string tFolder = System.IO.Path.Combine(tDirectory, "icons");
-            return tFolder;
+            string assemblyFilename = System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName;
+            string assemblyDirectory = System.IO.Path.GetDirectoryName(assemblyFilename);
+            return System.IO.Path.Combine(assemblyDirectory, "icons");
         }
 
         private ToolTip CreateDisplayThumbnailTooltip(String name, String imageFilename)
@@ -714,10 +712,10 @@ namespace PhotoshopPBR
 
 
             // Zero alpha makes the tooltip chrome invisible, so only the header and image show.
-            tooltip.Background = new SolidColorBrush(Color.FromArgb(0, 255, 255, 255));
-            tooltip.BorderBrush = new SolidColorBrush(Color.FromArgb(0, 255, 255, 255));
+            tooltip.Background = new SolidColorBrush(Colors.Transparent);
+            tooltip.BorderBrush = new SolidColorBrush(Colors.Transparent);
             Label headerLabel = new Label();
-            headerLabel.Content = String.Format("{0}", name);
+            headerLabel.Content = name;
             headerLabel.FontSize = 20;
             headerLabel.FontWeight = FontWeights.Bold;
             headerLabel.Foreground = new SolidColorBrush(Colors.WhiteSmoke);
@@ -749,7 +747,7 @@ namespace PhotoshopPBR
             StackPanel stackPanel = new StackPanel();
 
             tooltip.Background = new SolidColorBrush(Color.FromArgb(200, 255, 255, 255));
-            tooltip.BorderBrush = new SolidColorBrush(Color.FromArgb(0, 255, 255, 255));
+            tooltip.BorderBrush = new SolidColorBrush(Colors.Transparent);
             Label headerLabel = new Label();
             headerLabel.Content = String.Format("{0} - ID:{1}", detailMap.Name, detailMap.ID);
             headerLabel.FontSize = 20;
@@ -779,7 +777,7 @@ namespace PhotoshopPBR
             StackPanel stackPanel = new StackPanel();
 
             tooltip.Background = new SolidColorBrush(Color.FromArgb(200, 255, 255, 255));
-            tooltip.BorderBrush = new SolidColorBrush(Color.FromArgb(0, 255, 255, 255));
+            tooltip.BorderBrush = new SolidColorBrush(Colors.Transparent);
             Label headerLabel = new Label();
             headerLabel.Content = String.Format("{0} - {1}", surface.Group, surface.Name);
             headerLabel.FontSize = 20;
@@ -880,12 +878,12 @@ namespace PhotoshopPBR
             // RGB components are cast to bytes for the WPF colour, with the swatch fully opaque.
             Color finalColor = System.Windows.Media.Color.FromArgb(255, (byte)solidColor.RGB.Red, (byte)solidColor.RGB.Green, (byte)solidColor.RGB.Blue);
 
-            StackPanel theColor = new StackPanel();
-            theColor.Background = new SolidColorBrush(finalColor);
-            theColor.Width = 16;
-            theColor.Height = 16;
+            StackPanel swatch = new StackPanel();
+            swatch.Background = new SolidColorBrush(finalColor);
+            swatch.Width = 16;
+            swatch.Height = 16;
 
-            stackPanel.Children.Add(theColor);
+            stackPanel.Children.Add(swatch);
             stackPanel.Children.Add(new TextBlock(new System.Windows.Documents.Run("  " + detailMap.Name)));
             item.Content = stackPanel;
 
@@ -906,12 +904,12 @@ namespace PhotoshopPBR
         /// </summary>
         private void PopulateDetailMaps()
         {
-            TabControl detailMapTab = new TabControl();
+            TabControl detailMapTabControl = new TabControl();
             foreach (DetailMapGroup detailMapGroup in DetailMapManager.Groups.Values)
             {
                 TabItem tabItem = new TabItem();
                 tabItem.Header = detailMapGroup.Name;
-                detailMapTab.Items.Add(tabItem);
+                detailMapTabControl.Items.Add(tabItem);
                 
                 ListBox listBox = new ListBox();
                 listBox.SelectionChanged += OnDetailMapSelected;
@@ -928,7 +926,7 @@ namespace PhotoshopPBR
 
             // Index 2 is the "Detail Maps" tab in the XAML order of mainTabCtrl.
             TabItem detailMapItem = (TabItem)mainTabCtrl.Items[2];
-            detailMapItem.Content = detailMapTab;
+            detailMapItem.Content = detailMapTabControl;
         }
 
         /// <summary>
@@ -1051,8 +1049,7 @@ namespace PhotoshopPBR
                         surface.CurrentImageIndex = (surface.CurrentImageIndex + 1);
                         // The header is rebuilt rather than edited, because the image inside it
                         // was made from the old file name.
-                        StackPanel header = GetStackPanelForTreeViewItem(surface.Name, surface.ImageFilename);
-                        clickedTreeViewItem.Header = header;
+                        clickedTreeViewItem.Header = GetStackPanelForTreeViewItem(surface.Name, surface.ImageFilename);
                         clickedTreeViewItem.ToolTip = CreateSurfaceTooltip(surface);
                     }
                 }
@@ -1089,15 +1086,15 @@ namespace PhotoshopPBR
             {
                 // While an export runs, the watcher stays idle so it does not query documents that
                 // the export is changing.
-                if (_currentlyExporting == false)
+                if (!_currentlyExporting)
                 {
                     Document doc = null;
                     if (Photoshop.Application.HasActiveDocument)
                     {
                         doc = Photoshop.Application.ActiveDocument;
-                        if (_lastActiveDoc == null)
+                        if (_lastActiveDocName == null)
                         {
-                            _lastActiveDoc = doc.Name;
+                            _lastActiveDocName = doc.Name;
                         }
                     }
                     else
@@ -1114,11 +1111,11 @@ namespace PhotoshopPBR
                     {
                         if (doc != null)
                         {
-                            if (_lastActiveDoc != null)
+                            if (_lastActiveDocName != null)
                             {
                                 // The panel is rebuilt only when the active document changes, or
                                 // on the first tick. Unchanged ticks cost only a name comparison.
-                                if (doc.Name != _lastActiveDoc || _justOpened == true)
+                                if (doc.Name != _lastActiveDocName || _justOpened)
                                 {
                                     this.Dispatcher.Invoke(() =>
                                     {
@@ -1218,7 +1215,7 @@ namespace PhotoshopPBR
                                 }
                                 _justOpened = false;
                             }
-                            _lastActiveDoc = doc.Name;
+                            _lastActiveDocName = doc.Name;
                         }
                     }
                     else
@@ -1229,7 +1226,7 @@ namespace PhotoshopPBR
                         });
                         // The empty name differs from any real document name, so the next valid
                         // document gets a full refresh.
-                        _lastActiveDoc = "";
+                        _lastActiveDocName = "";
                     }
                 }
             }
@@ -1410,7 +1407,7 @@ namespace PhotoshopPBR
 
         private void OnConvertExistingDocument(object sender, RoutedEventArgs e)
         {
-            bool convertTifToPsd = true;
+            bool readyToConvert = true;
 
             if (!Photoshop.Application.HasActiveDocument)
                 return;
@@ -1418,7 +1415,7 @@ namespace PhotoshopPBR
             Photoshop.Helpers.BlockRefresh();
 
             // A TIF must become a PSD before conversion. Declining the prompt keeps
-            // convertTifToPsd true and converts the TIF in place.
+            // readyToConvert true and converts the TIF in place.
             if (Photoshop.Application.ActiveDocument.Name.EndsWith(".tif"))
             {
                 if (MessageBox.Show(
@@ -1428,11 +1425,11 @@ namespace PhotoshopPBR
                     MessageBoxImage.Question
                     ) == MessageBoxResult.Yes)
                 {
-                    convertTifToPsd = Photoshop.ConvertTifToPsd(Photoshop.Application.ActiveDocument, false);
+                    readyToConvert = Photoshop.ConvertTifToPsd(Photoshop.Application.ActiveDocument, false);
                 }
             }
 
-            if (convertTifToPsd == true)
+            if (readyToConvert)
             {
                 ComboBoxItem item = (ComboBoxItem)convertMasterDocTypeCtrl.SelectedItem;
                 MasterMaterialDocumentType type = (MasterMaterialDocumentType)item.Tag;
@@ -1441,7 +1438,7 @@ namespace PhotoshopPBR
 
                 // Clearing the name makes the watcher refresh the panel for the converted
                 // document.
-                _lastActiveDoc = "";
+                _lastActiveDocName = "";
             }
         }
 
@@ -1481,7 +1478,7 @@ namespace PhotoshopPBR
         /// </summary>
         private void OnExport(object sender, RoutedEventArgs e)
         {
-            if (IsLatestVersionOfTool() == true)
+            if (IsLatestVersionOfTool())
             {
                 // This flag pauses the watcher and auto-backup until the export finishes, and is
                 // cleared on every early return.
@@ -1491,16 +1488,16 @@ namespace PhotoshopPBR
                 {
                     if (enableResizeCtrl.IsChecked == true)
                     {
-                        int numOpenDocs = 0;
+                        int numDocsToResize = 0;
                         foreach (Document doc in Photoshop.Application.Documents)
                         {
                             if (Export.IsValidToExport(doc, false))
                             {
-                                numOpenDocs = (numOpenDocs + 1);
+                                numDocsToResize = (numDocsToResize + 1);
                             }
                         }
                         // The warning is shown only when more than one document would be resized.
-                        if (numOpenDocs > 1)
+                        if (numDocsToResize > 1)
                         {
                             // Confirm that they really want to do this since it will resize all the open images to the passed in resolution...
                             int resizeWidth = Convert.ToInt32(resizeWidthCtrl.SelectedValue);
@@ -1551,8 +1548,8 @@ namespace PhotoshopPBR
                                 MessageBoxImage.Question
                                 ) == MessageBoxResult.Yes)
                             {
-                                bool convertTifToPsd = Photoshop.ConvertTifToPsd(doc, false);
-                                if (convertTifToPsd == true)
+                                bool converted = Photoshop.ConvertTifToPsd(doc, false);
+                                if (converted)
                                 {
                                     IMasterMaterialDocument matDoc = Documents.MasterMaterialDocumentFactory.FromPhotoshopDocument(doc);
 
@@ -1570,16 +1567,16 @@ namespace PhotoshopPBR
                 }
                 else
                 {
-                    bool doesExist = true;
+                    bool isUnsaved = true;
                     try
                     {
                         String temp = Photoshop.Application.ActiveDocument.FullName;
-                        doesExist = false;
+                        isUnsaved = false;
                     }
                     catch
                     {
                     }
-                    if (doesExist == false)
+                    if (!isUnsaved)
                     {
                         if (Export.IsValidToExport(Photoshop.Application.ActiveDocument, false))
                         {
@@ -1602,8 +1599,8 @@ namespace PhotoshopPBR
                                 MessageBoxImage.Question
                                 ) == MessageBoxResult.Yes)
                             {
-                                bool convertTifToPsd = Photoshop.ConvertTifToPsd(Photoshop.Application.ActiveDocument, false);
-                                if (convertTifToPsd == true)
+                                bool converted = Photoshop.ConvertTifToPsd(Photoshop.Application.ActiveDocument, false);
+                                if (converted)
                                 {
                                     IMasterMaterialDocument matDoc = Documents.MasterMaterialDocumentFactory.FromPhotoshopDocument(Photoshop.Application.ActiveDocument);
 
@@ -1647,7 +1644,7 @@ namespace PhotoshopPBR
 
                 // Alpha can be packed into albedo only when both maps are exported; otherwise
                 // packing is forced off.
-                if (options.ExportAlbedo == true && options.ExportAlpha == true)
+                if (options.ExportAlbedo && options.ExportAlpha)
                 {
                     options.PackAlbedoAlpha = packAlbedoAlphaCtrl.IsChecked.Value;
                 }
@@ -1716,12 +1713,12 @@ namespace PhotoshopPBR
         /// </summary>
         private void OnAlbedoTooltipOpening(object sender, ToolTipEventArgs e)
         {
-            if (_lastActiveDoc != null)
+            if (_lastActiveDocName != null)
             {
                 albedoCtrl.ToolTip = String.Format(
                     "{0}: {1}{2}.tif",
                     TextureNamingConvention.Albedo.Name,
-                    Path.GetFileNameWithoutExtension(_lastActiveDoc),
+                    Path.GetFileNameWithoutExtension(_lastActiveDocName),
                     TextureNamingConvention.Albedo.Suffix
                 );
             }
@@ -1729,12 +1726,12 @@ namespace PhotoshopPBR
 
         private void OnAlphaTooltipOpening(object sender, ToolTipEventArgs e)
         {
-            if (_lastActiveDoc != null)
+            if (_lastActiveDocName != null)
             {
                 alphaCtrl.ToolTip = String.Format(
                     "{0}: {1}{2}.tif",
                     TextureNamingConvention.Alpha.Name,
-                    Path.GetFileNameWithoutExtension(_lastActiveDoc),
+                    Path.GetFileNameWithoutExtension(_lastActiveDocName),
                     TextureNamingConvention.Alpha.Suffix
                 );
             }
@@ -1742,12 +1739,12 @@ namespace PhotoshopPBR
 
         private void OnNormalTooltipOpening(object sender, ToolTipEventArgs e)
         {
-            if (_lastActiveDoc != null)
+            if (_lastActiveDocName != null)
             {
                 normalCtrl.ToolTip = String.Format(
                     "{0}: {1}{2}.tif",
                     TextureNamingConvention.Normal.Name,
-                    Path.GetFileNameWithoutExtension(_lastActiveDoc),
+                    Path.GetFileNameWithoutExtension(_lastActiveDocName),
                     TextureNamingConvention.Normal.Suffix
                 );
             }
@@ -1755,12 +1752,12 @@ namespace PhotoshopPBR
 
         private void OnEmissiveTooltipOpening(object sender, ToolTipEventArgs e)
         {
-            if (_lastActiveDoc != null)
+            if (_lastActiveDocName != null)
             {
                 emissiveCtrl.ToolTip = String.Format(
                     "{0}: {1}{2}.tif",
                     TextureNamingConvention.Emissive.Name,
-                    Path.GetFileNameWithoutExtension(_lastActiveDoc),
+                    Path.GetFileNameWithoutExtension(_lastActiveDocName),
                     TextureNamingConvention.Emissive.Suffix
                 );
             }
@@ -1768,12 +1765,12 @@ namespace PhotoshopPBR
 
         private void OnMaterialMapATooltipOpening(object sender, ToolTipEventArgs e)
         {
-            if (_lastActiveDoc != null)
+            if (_lastActiveDocName != null)
             {
                 materialMapACtrl.ToolTip = String.Format(
                     "{0}: {1}{2}.tif",
                     TextureNamingConvention.PBRMaterialMapA.Name,
-                    Path.GetFileNameWithoutExtension(_lastActiveDoc),
+                    Path.GetFileNameWithoutExtension(_lastActiveDocName),
                     TextureNamingConvention.PBRMaterialMapA.Suffix
                 );
             }
@@ -1781,12 +1778,12 @@ namespace PhotoshopPBR
 
         private void OnMaterialMapBTooltipOpening(object sender, ToolTipEventArgs e)
         {
-            if (_lastActiveDoc != null)
+            if (_lastActiveDocName != null)
             {
                 materialMapBCtrl.ToolTip = String.Format(
                     "{0}: {1}{2}.tif",
                     TextureNamingConvention.PBRMaterialMapB.Name,
-                    Path.GetFileNameWithoutExtension(_lastActiveDoc),
+                    Path.GetFileNameWithoutExtension(_lastActiveDocName),
                     TextureNamingConvention.PBRMaterialMapB.Suffix
                 );
             }
@@ -1812,19 +1809,19 @@ namespace PhotoshopPBR
         {
             // An empty box, or one that is not a number, is ignored, so the user can clear the
             // field while typing.
-            if (Int32.TryParse(numBackupsCtrl.Text, out int num))
+            if (Int32.TryParse(numBackupsCtrl.Text, out int numBackups))
             {
-                if (num > Photoshop.Backup.MaxNumBackups)
+                if (numBackups > Photoshop.Backup.MaxNumBackups)
                 {
-                    num = Photoshop.Backup.MaxNumBackups;
+                    numBackups = Photoshop.Backup.MaxNumBackups;
                     numBackupsCtrl.Text = Photoshop.Backup.MaxNumBackups.ToString();
                 }
-                if (num < Photoshop.Backup.MinNumBackups)
+                if (numBackups < Photoshop.Backup.MinNumBackups)
                 {
-                    num = Photoshop.Backup.MinNumBackups;
+                    numBackups = Photoshop.Backup.MinNumBackups;
                     numBackupsCtrl.Text = Photoshop.Backup.MinNumBackups.ToString();
                 }
-                Photoshop.Backup.NumBackups = num;
+                Photoshop.Backup.NumBackups = numBackups;
                 StoreSettings();
             }
         }
@@ -1967,7 +1964,7 @@ namespace PhotoshopPBR
         /// </summary>
         private void OnMainTabSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (_finishedOpening == true)
+            if (_finishedOpening)
             {
                 StoreSettings();
             }
@@ -1975,7 +1972,7 @@ namespace PhotoshopPBR
 
         private void OnMaterialTabChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (_finishedOpening == true)
+            if (_finishedOpening)
             {
                 StoreSettings();
             }
@@ -1998,7 +1995,7 @@ namespace PhotoshopPBR
         private void OnOpenExportDir(object sender, RoutedEventArgs e)
         {
             // Open export directory in windows explorer...
-            if (useDocPathCtrl.IsChecked.Value == true)
+            if (useDocPathCtrl.IsChecked.Value)
             {
                 IMasterMaterialDocument activeMatDoc = Documents.MasterMaterialDocumentFactory.FromPhotoshopDocument(Photoshop.Application.ActiveDocument);
                 if (activeMatDoc != null)

@@ -10,12 +10,12 @@ namespace PhotoshopPBR
     /// </summary>
     public partial class ReleaseNotes : RsWindow
     {
-        public ReleaseNotes(String releaseNotesHtml)
+        public ReleaseNotes(String releaseNotesFilename)
         {
             InitializeComponent();
             // The argument goes to WebBrowser.Navigate, so it must be a URI string, not HTML
             // markup; this runs after InitializeComponent because the control exists only then.
-            releaseNotesWebCtrl.Navigate(releaseNotesHtml);
+            releaseNotesWebCtrl.Navigate(releaseNotesFilename);
         }
     }
 }
